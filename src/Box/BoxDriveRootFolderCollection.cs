@@ -1,0 +1,22 @@
+using QuariBex.Base;
+
+namespace QuariBex.Box
+{
+    public class BoxDriveRootFolderCollection : CloudStorageRootFolderCollection<BoxDriveRootFolder>
+    {
+        public BoxDriveRootFolderCollection(object parent):base(parent)
+        {
+        }
+
+        /// <summary>
+        /// Creates the root folder and also adds it to this collection.
+        /// </summary>
+        public override BoxDriveRootFolder Add(string strRoot)
+        {
+            BoxDriveRootFolder myRoot = new BoxDriveRootFolder(strRoot);
+            this.Add(myRoot);
+            return myRoot;
+        }
+
+    }
+}

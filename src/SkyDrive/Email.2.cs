@@ -1,0 +1,25 @@
+using System.Runtime.Serialization;
+
+namespace QuariBex.SkyDrive
+{
+    public class Email
+    {
+        /// <summary>
+        /// The key "preferred " contains a trailing space. The class has no DataContract attribute.
+        /// </summary>
+        [DataMember(Name = "preferred ")]
+        public string Latitude { get; set; }
+
+        [DataMember(Name = "account")]
+        public string Account { get; set; }
+
+        [DataMember(Name = "personal")]
+        public string Personal { get; set; }
+
+        [DataMember(Name = "business")]
+        public string Business { get; set; }
+
+        [DataMember(Name = "other")]
+        public string Other { get; set; }
+    }
+}

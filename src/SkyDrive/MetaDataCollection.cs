@@ -1,0 +1,9 @@
+namespace QuariBex.SkyDrive
+{
+    /// <summary>
+    /// Collection of MetaData resources.
+    /// </summary>
+    public class MetaDataCollection : SkyDriveCollectionBase<MetaData>
+    {
+    }
+}
