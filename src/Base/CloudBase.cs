@@ -382,6 +382,8 @@ namespace QuariBex.Base
         }
         
 
+        public abstract void Open();
+
         public virtual void Close()
         {
             Authenticator.Logout();

@@ -11,23 +11,6 @@ namespace QuariBex.Box
         None
     }
 
-    public enum UserStatus
-    {
-        Active,
-        InActive,
-        None
-    }
-
-    public enum UserEnterpriseRole
-    {
-        /// <summary>
-        /// Role of the user in an enterprise account.
-        /// </summary>
-        Admin,
-        CoAdmin,
-        User
-    }
-
     public enum SharedLinkAccess
     {
         /// <summary>

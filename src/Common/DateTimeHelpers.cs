@@ -7,7 +7,7 @@ namespace QuariBex.Common
     {
         private static readonly DateTime UNIX_EPOCH = new DateTime(year: 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
-        public static DateTime Iso8601ToDateTime(string strIso8601DateTime)
+        public static DateTime Iso8601ToDateTime(this string strIso8601DateTime)
         {
             if (string.IsNullOrEmpty(strIso8601DateTime))
             {

@@ -636,7 +636,13 @@ namespace QuariBex.Dropbox
             if (string.IsNullOrEmpty(strTargetPath))
                 throw new ArgumentNullException("strTargetPath");
             RequiredActiveState();
-            throw new NotImplementedException();
+
+            MoveParam requestedModel = new MoveParam(strSource, strTargetPath);
+
+            return JsonComponentUtil.LoadFromJson<MetaData>(
+                Post(ApiBase + "/files/copy",
+                    JsonComponentUtil.GetJsonFrom(requestedModel, true, false),
+                    new HttpRequestInfo { ContentType = "application/json" }), this);
         }
 
         /// <summary>
@@ -685,7 +691,17 @@ namespace QuariBex.Dropbox
             if (string.IsNullOrEmpty(strPath))
                 throw new ArgumentNullException("strPath");
             RequiredActiveState();
-            throw new NotImplementedException();
+
+            var link = JsonComponentUtil.LoadFromJson<SharedLinkResult>(
+                Post(ApiBase + "/sharing/create_shared_link_with_settings",
+                    JsonComponentUtil.GetJsonFrom(new ShareParam(strPath), true, false),
+                    new HttpRequestInfo { ContentType = "application/json" }), this);
+            return new ShareResult
+            {
+                Link = link.Url,
+                Expiry = string.IsNullOrEmpty(link.Expires) ? (DateTime?)null : DateTimeHelpers.Iso8601ToDateTime(link.Expires),
+                Visibility = ShareVisibility.Public
+            };
         }
         #endregion
         #endregion

@@ -65,6 +65,14 @@ namespace QuariBex.Common.AntiFreeze
 			_updating = _updating == 0 ? 0 : _updating - 1;
 		}
 
+		public abstract void DoEvents();
+
+		public abstract void BeginWork(CloudBase parent);
+
+		public abstract void EndWork(CloudBase parent);
+
+		public abstract void WorkingProgress(HttpWorkType httpWorkType, HttpRequestContext httpRequestContext, long nWorkCount, long nContentLength);
+
 		#endregion
 	}
 }

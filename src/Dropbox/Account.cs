@@ -1,0 +1,79 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace QuariBex.Dropbox
+{
+	[Serializable]
+	[DataContract]
+	public class Account : DropboxResource
+	{
+		[DataMember(Name = "account_id")]
+		public string AccountID { get; set; }
+		[DataMember(Name = "name")]
+		public AccountName Name { get; set; }
+		[DataMember(Name = "email")]
+		public string Email { get; set; }
+	}
+
+	[Serializable]
+	[DataContract]
+	public class AccountName
+	{
+		[DataMember(Name = "display_name")]
+		public string DisplayName { get; set; }
+	}
+
+	[Serializable]
+	[DataContract]
+	public class SpaceUsage : DropboxResource
+	{
+		[DataMember(Name = "used")]
+		public ulong Used { get; set; }
+		[DataMember(Name = "allocation")]
+		public SpaceAllocation Allocation { get; set; }
+	}
+
+	[Serializable]
+	[DataContract]
+	public class SpaceAllocation
+	{
+		[DataMember(Name = "allocated")]
+		public ulong Allocated { get; set; }
+	}
+
+	[Serializable]
+	[DataContract]
+	public class DeleteParam : DropboxResource
+	{
+		[DataMember(Name = "path")]
+		public string Path { get; set; }
+
+		public DeleteParam(string strPath)
+		{
+			Path = strPath;
+		}
+	}
+
+	[Serializable]
+	[DataContract]
+	public class ShareParam : DropboxResource
+	{
+		[DataMember(Name = "path")]
+		public string Path { get; set; }
+
+		public ShareParam(string strPath)
+		{
+			Path = strPath;
+		}
+	}
+
+	[Serializable]
+	[DataContract]
+	public class SharedLinkResult : DropboxResource
+	{
+		[DataMember(Name = "url")]
+		public string Url { get; set; }
+		[DataMember(Name = "expires")]
+		public string Expires { get; set; }
+	}
+}
