@@ -68,8 +68,21 @@ namespace QuariBex.Base
         /// <returns>A JSON representation of the object</returns>
         public static string GetJsonFrom<T>(object anObject, bool fRemoveNullObject = true, bool fEscapeNonASCII = false) where T : class
         {
+            return GetJsonFrom(anObject, typeof(T), fRemoveNullObject, fEscapeNonASCII);
+        }
+
+        /// <summary>
+        /// The same, serialized as the object's own type.
+        /// </summary>
+        public static string GetJsonFrom(object anObject, bool fRemoveNullObject = true, bool fEscapeNonASCII = false)
+        {
+            return GetJsonFrom(anObject, anObject.GetType(), fRemoveNullObject, fEscapeNonASCII);
+        }
+
+        private static string GetJsonFrom(object anObject, Type type, bool fRemoveNullObject, bool fEscapeNonASCII)
+        {
             var tempStream = new CloudStringStream();
-            var serializer = new DataContractJsonSerializer(typeof(T));
+            var serializer = new DataContractJsonSerializer(type);
             // WriteObject leaves Position at the end. StringData reads the whole buffer anyway, so
             // no rewind is needed.
             serializer.WriteObject(tempStream, anObject);

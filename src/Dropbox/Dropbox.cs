@@ -225,13 +225,13 @@ namespace QuariBex.Dropbox
             _authenticator = new OAuthAuthenticator(this, OAuthVersion.V2, authParams, null);
             // The redirect address must match the callback registered for the application, or the
             // authorization step is refused.
-            _authenticator.CallbackUrl = "https://127.0.0.1";
-            _authenticator.AccessTokenUrl = "https://api.dropbox.com/1/oauth2/token";
-            _authenticator.AuthorizationUrl = "https://www.dropbox.com/1/oauth2/authorize";
+            Authenticator.CallbackUrl = "https://127.0.0.1";
+            Authenticator.AccessTokenUrl = "https://api.dropbox.com/1/oauth2/token";
+            Authenticator.AuthorizationUrl = "https://www.dropbox.com/1/oauth2/authorize";
 
             // The token exchange is handed to InternalBeforeGetOAuth, which sets fHandled so that
             // the authenticator skips its own handling of that step.
-            _authenticator.BeforeGetAuthTokens += InternalBeforeGetOAuth;
+            Authenticator.BeforeGetAuthTokens += InternalBeforeGetOAuth;
             // An empty default content type lets each call supply its own, such as JSON for RPC
             // endpoints and octet-stream for content endpoints.
             RequestInfo.ContentType = "";

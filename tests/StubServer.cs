@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Specialized;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using QuariBex.Authentication;
+using QuariBex.Base;
+using QuariBex.Stubs;
+
+namespace QuariBex.Tests
+{
+    /// <summary>
+    /// Starts one stand-in server of stubs/ on 127.0.0.1 and points the provider's hosts at it.
+    /// </summary>
+    public sealed class StubServer : IDisposable
+    {
+        private readonly Process _process;
+
+        public StubServer(string strScript, params string[] hosts)
+        {
+            string strDir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(strDir, "stubs")))
+                strDir = Path.GetDirectoryName(strDir);
+            _process = Process.Start(new ProcessStartInfo("python3", Path.Combine(strDir, "stubs", strScript))
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
+            Port = int.Parse(_process.StandardOutput.ReadLine());
+            LocalWebRequestCreate.Register(Port, hosts);
+        }
+
+        public int Port { get; private set; }
+
+        public void Dispose()
+        {
+            _process.Kill();
+            _process.WaitForExit();
+        }
+    }
+
+    /// <summary>
+    /// Sign-in panel without a window: follows the authorize address to its redirect and hands
+    /// the result to the authenticator as the WinForms panel does with the callback.
+    /// </summary>
+    public class RedirectPanel : IOAuthPanel
+    {
+        public object BaseObject { get { return this; } }
+        public bool Opening { get; private set; }
+        public bool AsyncPanel { get { return true; } }
+
+        public void RequestForPanel(string strUrl, OAuthAuthenticator oAuth)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(strUrl);
+            request.AllowAutoRedirect = false;
+            string strLocation;
+            using (var response = request.GetResponse())
+                strLocation = response.Headers["Location"];
+            NameValueCollection query = System.Web.HttpUtility.ParseQueryString(new Uri(strLocation).Query);
+            oAuth.ReadResultQuery(query);
+            oAuth.GetAuthTokens();
+            oAuth.Login();
+        }
+    }
+}
