@@ -7,25 +7,28 @@ namespace QuariBex.Stubs
 {
     public class LocalWebRequestCreate : IWebRequestCreate
     {
-        private readonly int _port;
-
-        private LocalWebRequestCreate(int nPort)
-        {
-            _port = nPort;
-        }
+        private static readonly System.Collections.Generic.Dictionary<string, int> Ports = new System.Collections.Generic.Dictionary<string, int>();
 
         /// <summary>
-        /// Points every https address of the given hosts at http://127.0.0.1:port.
+        /// Points every https address of the given hosts at http://127.0.0.1:port; a later call
+        /// for the same host moves it to the new port.
         /// </summary>
         public static void Register(int nPort, params string[] hosts)
         {
             foreach (string strHost in hosts)
-                WebRequest.RegisterPrefix("https://" + strHost + "/", new LocalWebRequestCreate(nPort));
+            {
+                lock (Ports)
+                    Ports[strHost] = nPort;
+                WebRequest.RegisterPrefix("https://" + strHost + "/", new LocalWebRequestCreate());
+            }
         }
 
         public WebRequest Create(Uri uri)
         {
-            var builder = new UriBuilder(uri) { Scheme = "http", Host = "127.0.0.1", Port = _port };
+            int nPort;
+            lock (Ports)
+                nPort = Ports[uri.Host];
+            var builder = new UriBuilder(uri) { Scheme = "http", Host = "127.0.0.1", Port = nPort };
             return WebRequest.CreateHttp(builder.Uri);
         }
     }

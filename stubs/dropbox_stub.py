@@ -39,7 +39,7 @@ class Handler(OAuthHandler):
             return self.token(raw)
         if not self.authorized():
             return
-        arg = json.loads(self.headers.get("Dropbox-API-Arg") or (raw if route.startswith("/2/files/") and raw[:1] == b"{" else b"{}") or "{}")
+        arg = json.loads(self.headers.get("Dropbox-API-Arg") or (raw if raw[:1] == b"{" else b"{}"))
         try:
             self.route(route, raw, arg)
         except FileNotFoundError:

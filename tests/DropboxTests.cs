@@ -33,9 +33,8 @@ namespace QuariBex.Tests
             return item;
         }
 
-        private string DownloadText(string strPath)
+        private static string DownloadText(Dropbox.DropboxItem item)
         {
-            var item = _dropbox.GetList(CloudBase.GetPath(strPath)).Cast<Dropbox.DropboxItem>().Single(x => x.Name == CloudBase.GetFileName(strPath));
             var stream = new MemoryStream();
             item.Download(stream);
             return Encoding.UTF8.GetString(stream.ToArray());
@@ -47,6 +46,50 @@ namespace QuariBex.Tests
             Assert.True(_dropbox.Active);
             _dropbox.Close();
             Assert.False(_dropbox.Active);
+        }
+
+        [Fact]
+        public void UploadListDownloadUpdateDelete()
+        {
+            var item = UploadText("a.txt", "hello");
+            Assert.Contains("a.txt", _dropbox.GetList("/").Cast<Dropbox.DropboxItem>().Select(x => x.Name));
+            Assert.Equal("hello", DownloadText(item));
+            item.Update(new MemoryStream(Encoding.UTF8.GetBytes("changed")));
+            Assert.Equal("changed", DownloadText(item));
+            item.Delete();
+            Assert.Empty(_dropbox.GetList("/"));
+        }
+
+        private string[] Names(string strPath)
+        {
+            return _dropbox.GetList(strPath).Cast<Dropbox.DropboxItem>().Select(x => x.Name).OrderBy(x => x).ToArray();
+        }
+
+        [Fact]
+        public void FoldersRenameMoveCopy()
+        {
+            var items = _dropbox.RootFolders[0].Items;
+            var folder = items.InsertDirectory("dir");
+            folder.Upload();
+            var item = UploadText("b.txt", "data");
+            item.Copy("/dir/c.txt");
+            item.Rename("d.txt");
+            Assert.Equal(new[] { "d.txt", "dir" }, Names("/"));
+            item.Move("/dir/d.txt");
+            Assert.Equal(new[] { "c.txt", "d.txt" }, Names("/dir"));
+            folder.Delete();
+            Assert.Empty(Names("/"));
+        }
+
+        [Fact]
+        public void ShareAndStorageInfo()
+        {
+            var item = UploadText("e.txt", "12345");
+            Assert.StartsWith("https://", item.GetShare().Link);
+            StorageInfo info = _dropbox.GetStorageInfo();
+            Assert.Equal(5, info.Used);
+            Assert.Equal(info.Total - 5, info.Remaining);
+            Assert.Equal("Stub User", info.UserID);
         }
     }
 }
