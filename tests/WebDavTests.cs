@@ -1,0 +1,103 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace QuariBex.Tests
+{
+    /// <summary>
+    /// Runs the WebDav jobs against a real Apache WebDAV server on 127.0.0.1 (stubs/webdav-apache.conf).
+    /// </summary>
+    public class WebDavTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "webdav-" + Guid.NewGuid().ToString("N"));
+        private readonly WebDav.WebDav _webDav = new WebDav.WebDav();
+
+        public WebDavTests()
+        {
+            Directory.CreateDirectory(Path.Combine(_dir, "data"));
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int nPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Run("htpasswd", "-bc " + _dir + "/htpasswd user secret");
+            Run("chown", "-R www-data " + _dir);
+            string strConf = Path.Combine(StubDir(), "webdav-apache.conf");
+            Run("env", "WEBDAV_DIR=" + _dir + " WEBDAV_PORT=" + nPort + " apache2 -f " + strConf + " -k start");
+            for (int i = 0; i < 100 && !File.Exists(_dir + "/apache.pid"); i++)
+                Thread.Sleep(100);
+            _webDav.Server = "http://127.0.0.1:" + nPort;
+            _webDav.Authenticator.UserName = "user";
+            _webDav.Authenticator.UserPassword = "secret";
+            _webDav.Open();
+        }
+
+        private static string StubDir()
+        {
+            string strDir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(strDir, "stubs")))
+                strDir = Path.GetDirectoryName(strDir);
+            return Path.Combine(strDir, "stubs");
+        }
+
+        private static void Run(string strFile, string strArgs)
+        {
+            Process.Start(new ProcessStartInfo(strFile, strArgs) { UseShellExecute = false }).WaitForExit();
+        }
+
+        public void Dispose()
+        {
+            Run("sh", "-c \"kill $(cat " + _dir + "/apache.pid)\"");
+        }
+
+        private WebDav.WebDavItem UploadText(string strName, string strText)
+        {
+            var item = _webDav.RootFolders[0].Items.InsertFile(strName, new MemoryStream(Encoding.UTF8.GetBytes(strText)));
+            item.Upload();
+            return item;
+        }
+
+        private string[] Names(string strPath)
+        {
+            return _webDav.GetList(strPath).Cast<WebDav.WebDavItem>().Select(x => x.Name).OrderBy(x => x).ToArray();
+        }
+
+        [Fact]
+        public void OpenAndClose()
+        {
+            Assert.True(_webDav.Active);
+            _webDav.Close();
+            Assert.False(_webDav.Active);
+        }
+
+        [Fact]
+        public void UploadListDownloadUpdateRenameDelete()
+        {
+            var item = UploadText("a.txt", "hello");
+            Assert.Equal(new[] { "a.txt" }, Names("/"));
+            item.Update(new MemoryStream(Encoding.UTF8.GetBytes("changed")));
+            var stream = new MemoryStream();
+            item.Download(stream);
+            Assert.Equal("changed", Encoding.UTF8.GetString(stream.ToArray()));
+            item.Rename("b.txt");
+            Assert.Equal(new[] { "b.txt" }, Names("/"));
+            item.Delete();
+            Assert.Empty(Names("/"));
+        }
+
+        [Fact]
+        public void CreateAndRemoveFolder()
+        {
+            var folder = _webDav.RootFolders[0].Items.InsertDirectory("dir");
+            folder.Upload();
+            Assert.Equal(new[] { "dir" }, Names("/"));
+            folder.Delete();
+            Assert.Empty(Names("/"));
+        }
+    }
+}
