@@ -91,5 +91,25 @@ namespace QuariBex.Tests
             Assert.Equal(info.Total - 5, info.Remaining);
             Assert.Equal("Stub User", info.UserID);
         }
+
+        [Fact]
+        public void SavedTokensOpenWithoutSignIn()
+        {
+            _dropbox.Authenticator.EncryptionKey = "key";
+            string strTokens = _dropbox.Authenticator.GetTokens();
+            Assert.DoesNotContain(_dropbox.Authenticator.GetValues("access_token"), strTokens);
+            var second = new Dropbox.Dropbox();
+            second.Authenticator.EncryptionKey = "key";
+            second.Authenticator.SetTokens(strTokens);
+            second.Open();
+            Assert.True(second.Active);
+        }
+
+        [Fact]
+        public void MissingItemRaisesTheServiceError()
+        {
+            var error = Assert.Throws<CloudWebException>(() => _dropbox.DeleteItem("/missing.txt"));
+            Assert.Contains("Conflict", error.Message);
+        }
     }
 }
