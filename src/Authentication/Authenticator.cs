@@ -82,8 +82,12 @@ namespace QuariBex.Authentication
 
         public override void RequestAuthentication(HttpWebRequest httpWebRequest)
         {
-            if (!string.IsNullOrEmpty(UserName))
-                httpWebRequest.Credentials = new NetworkCredential(UserName, UserPassword);
+            if (string.IsNullOrEmpty(UserName))
+                return;
+            httpWebRequest.Credentials = new NetworkCredential(UserName, UserPassword);
+            // Basic credentials go with the first request, so a body is not sent twice after a
+            // challenge; a server that asks for Digest is still answered through Credentials.
+            httpWebRequest.Headers["Authorization"] = "Basic " + System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(UserName + ":" + UserPassword));
         }
     }
 }
