@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using QuariBex.Base;
+using Xunit;
+
+namespace QuariBex.Tests
+{
+    public class BoxTests : IDisposable
+    {
+        private readonly StubServer _server = new StubServer("box_stub.py", "api.box.com", "upload.box.com", "account.box.com");
+        private readonly Box.BoxDrive _box = new Box.BoxDrive();
+
+        public BoxTests()
+        {
+            _box.Authenticator.ClientID = "client-id";
+            _box.Authenticator.ClientSecret = "client-secret";
+            _box.Authenticator.OAuthPanel = new RedirectPanel();
+            _box.Open();
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+        }
+
+        private Box.BoxDriveItem UploadText(string strName, string strText)
+        {
+            var item = _box.RootFolders[0].Items.InsertFile(strName, new MemoryStream(Encoding.UTF8.GetBytes(strText)));
+            item.Upload();
+            return item;
+        }
+
+        private static string DownloadText(Box.BoxDriveItem item)
+        {
+            var stream = new MemoryStream();
+            item.Download(stream);
+            return Encoding.UTF8.GetString(stream.ToArray());
+        }
+
+        private string[] Names(string strFolderID)
+        {
+            return _box.GetList(strFolderID).Select(x => x.Name).OrderBy(x => x).ToArray();
+        }
+
+        [Fact]
+        public void OpenSignsInAndCloseEnds()
+        {
+            Assert.True(_box.Active);
+            _box.Close();
+            Assert.False(_box.Active);
+        }
+
+        [Fact]
+        public void UploadListDownloadUpdateDelete()
+        {
+            var item = UploadText("a.txt", "hello");
+            Assert.Equal(new[] { "a.txt" }, Names("0"));
+            Assert.Equal("hello", DownloadText(item));
+            item.Update(new MemoryStream(Encoding.UTF8.GetBytes("changed")));
+            Assert.Equal("changed", DownloadText(item));
+            item.Delete();
+            Assert.Empty(Names("0"));
+        }
+
+        [Fact]
+        public void FoldersRenameMoveCopy()
+        {
+            var folder = _box.RootFolders[0].Items.InsertDirectory("dir");
+            folder.Upload();
+            var item = UploadText("b.txt", "data");
+            item.Copy("/#" + folder.MetaData.ID + "/c.txt");
+            item.Rename("d.txt");
+            Assert.Equal(new[] { "d.txt", "dir" }, Names("0"));
+            item.Move(folder.MetaData.ID);
+            Assert.Equal(new[] { "c.txt", "d.txt" }, Names(folder.MetaData.ID));
+            Assert.Equal("data", DownloadText(folder.Items["c.txt"]));
+            foreach (var child in folder.Items.ToArray())
+                child.Delete();
+            folder.Delete();
+            Assert.Empty(Names("0"));
+        }
+
+        [Fact]
+        public void ShareAndStorageInfo()
+        {
+            var item = UploadText("e.txt", "12345");
+            Assert.StartsWith("https://", item.GetShare().Link);
+            StorageInfo info = _box.GetStorageInfo();
+            Assert.Equal(5, info.Used);
+            Assert.Equal(info.Total - 5, info.Remaining);
+            Assert.Equal("42", info.UserID);
+        }
+
+        [Fact]
+        public void ChangedFileRefusesAStaleUpdate()
+        {
+            var item = UploadText("f.txt", "one");
+            string strStaleETag = item.MetaData.ETag;
+            item.Update(new MemoryStream(Encoding.UTF8.GetBytes("two")));
+            var error = Assert.Throws<CloudWebException>(() =>
+                _box.UpdateFile(item.MetaData.ID, "f.txt", new MemoryStream(Encoding.UTF8.GetBytes("three")), null, strStaleETag));
+            Assert.Contains("modified", error.Message);
+            Assert.Equal("two", DownloadText(item));
+        }
+    }
+}
