@@ -1,7 +1,8 @@
 """Shared part of the stand-in cloud servers in stubs/: a plain OAuth 2 stand-in (authorize
-redirects to the callback with a fresh code; token swaps a code or refresh token for a fresh
-access token after checking the client id and secret), bearer checks, and the start-up that
-binds 127.0.0.1 on a free port, prints the port and serves until killed. Not a real provider."""
+redirects to the callback with a fresh code, or for the out-of-band callback back to itself with
+#code=; token swaps a code or refresh token for a fresh access token after checking the client id
+and secret), bearer checks, and the start-up that binds 127.0.0.1 on a free port, prints the port
+and serves until killed. Not a real provider."""
 import http.server, json, secrets, sys, tempfile, threading, urllib.parse
 
 
@@ -42,6 +43,8 @@ class OAuthHandler(http.server.BaseHTTPRequestHandler):
         self.codes.add(code)
         sep = "&" if "?" in p["redirect_uri"] else "?"
         loc = p["redirect_uri"] + sep + urllib.parse.urlencode({"code": code, "state": p.get("state", "")})
+        if p["redirect_uri"] == "urn:ietf:wg:oauth:2.0:oob":
+            loc = urllib.parse.urlparse(self.path).path + "#code=" + code
         self.send(302, b"", headers={"Location": loc})
 
     def token(self, raw):

@@ -40,8 +40,9 @@ namespace QuariBex.Tests
     }
 
     /// <summary>
-    /// Sign-in panel without a window: follows the authorize address to its redirect and hands
-    /// the result to the authenticator as the WinForms panel does with the callback.
+    /// Sign-in panel without a window: follows the authorize address to its redirect (the
+    /// callback, or the authorize page with #code= for an out-of-band callback) and hands the
+    /// result to the authenticator as the WinForms panel does with the callback.
     /// </summary>
     public class RedirectPanel : IOAuthPanel
     {
@@ -56,7 +57,10 @@ namespace QuariBex.Tests
             string strLocation;
             using (var response = request.GetResponse())
                 strLocation = response.Headers["Location"];
-            NameValueCollection query = System.Web.HttpUtility.ParseQueryString(new Uri(strLocation).Query);
+            var location = new Uri(new Uri(strUrl), strLocation);
+            NameValueCollection query = System.Web.HttpUtility.ParseQueryString(location.Query);
+            if (location.Fragment.StartsWith("#code"))
+                query.Add("code", location.Fragment.Substring(6));
             oAuth.ReadResultQuery(query);
             oAuth.GetAuthTokens();
             oAuth.Login();

@@ -133,20 +133,20 @@ namespace QuariBex.HiDrive
              to urn:ietf:wg:oauth:2.0:oob when you direct the person's browser to the 
              authorization endpoint.
             */
-            _authenticator.CallbackUrl = "urn:ietf:wg:oauth:2.0:oob";
+            Authenticator.CallbackUrl = "urn:ietf:wg:oauth:2.0:oob";
 
             /*
             https://www.hidrive.strato.com/oauth2/authorize
                 ?client_id=INSERT_CLIENT_ID
                 &scope=user,rw&response_type=code&state=x&redirect_uri=urn:ietf:wg:oauth:2.0:oob
             */
-            _authenticator.AccessTokenUrl = "https://www.hidrive.strato.com/oauth2/token";
+            Authenticator.AccessTokenUrl = "https://www.hidrive.strato.com/oauth2/token";
 
-            _authenticator.AuthorizationUrl = "https://www.hidrive.strato.com/oauth2/authorize";
+            Authenticator.AuthorizationUrl = "https://www.hidrive.strato.com/oauth2/authorize";
 
             // The oob callback points at the authorize endpoint itself, because the redirect_uri
             // "urn:ietf:wg:oauth:2.0:oob" has no page of its own to land on.
-            _authenticator.OobCallbackUrl = "https://www.hidrive.strato.com/oauth2/authorize";
+            Authenticator.OobCallbackUrl = "https://www.hidrive.strato.com/oauth2/authorize";
 
             // The token exchange is taken over by InternalBeforeGetOAuth, which posts the request
             // itself and sets fHandled.
