@@ -32,13 +32,6 @@ namespace QuariBex.Tests
             return item;
         }
 
-        private static string DownloadText(Box.BoxDriveItem item)
-        {
-            var stream = new MemoryStream();
-            item.Download(stream);
-            return Encoding.UTF8.GetString(stream.ToArray());
-        }
-
         private string[] Names(string strFolderID)
         {
             return _box.GetList(strFolderID).Select(x => x.Name).OrderBy(x => x).ToArray();
@@ -57,9 +50,9 @@ namespace QuariBex.Tests
         {
             var item = UploadText("a.txt", "hello");
             Assert.Equal(new[] { "a.txt" }, Names("0"));
-            Assert.Equal("hello", DownloadText(item));
+            Assert.Equal("hello", CloudText.Download(item));
             item.Update(new MemoryStream(Encoding.UTF8.GetBytes("changed")));
-            Assert.Equal("changed", DownloadText(item));
+            Assert.Equal("changed", CloudText.Download(item));
             item.Delete();
             Assert.Empty(Names("0"));
         }
@@ -75,7 +68,7 @@ namespace QuariBex.Tests
             Assert.Equal(new[] { "d.txt", "dir" }, Names("0"));
             item.Move(folder.MetaData.ID);
             Assert.Equal(new[] { "c.txt", "d.txt" }, Names(folder.MetaData.ID));
-            Assert.Equal("data", DownloadText(folder.Items["c.txt"]));
+            Assert.Equal("data", CloudText.Download(folder.Items["c.txt"]));
             foreach (var child in folder.Items.ToArray())
                 child.Delete();
             folder.Delete();
@@ -102,7 +95,7 @@ namespace QuariBex.Tests
             var error = Assert.Throws<CloudWebException>(() =>
                 _box.UpdateFile(item.MetaData.ID, "f.txt", new MemoryStream(Encoding.UTF8.GetBytes("three")), null, strStaleETag));
             Assert.Contains("modified", error.Message);
-            Assert.Equal("two", DownloadText(item));
+            Assert.Equal("two", CloudText.Download(item));
         }
     }
 }

@@ -33,13 +33,6 @@ namespace QuariBex.Tests
             return item;
         }
 
-        private static string DownloadText(Dropbox.DropboxItem item)
-        {
-            var stream = new MemoryStream();
-            item.Download(stream);
-            return Encoding.UTF8.GetString(stream.ToArray());
-        }
-
         [Fact]
         public void OpenSignsInAndCloseEnds()
         {
@@ -53,9 +46,9 @@ namespace QuariBex.Tests
         {
             var item = UploadText("a.txt", "hello");
             Assert.Contains("a.txt", _dropbox.GetList("/").Cast<Dropbox.DropboxItem>().Select(x => x.Name));
-            Assert.Equal("hello", DownloadText(item));
+            Assert.Equal("hello", CloudText.Download(item));
             item.Update(new MemoryStream(Encoding.UTF8.GetBytes("changed")));
-            Assert.Equal("changed", DownloadText(item));
+            Assert.Equal("changed", CloudText.Download(item));
             item.Delete();
             Assert.Empty(_dropbox.GetList("/"));
         }

@@ -32,13 +32,6 @@ namespace QuariBex.Tests
             return item;
         }
 
-        private static string DownloadText(HiDrive.HiDriveItem item)
-        {
-            var stream = new MemoryStream();
-            item.Download(stream);
-            return Encoding.UTF8.GetString(stream.ToArray());
-        }
-
         private string[] Names(string strPathID)
         {
             return _hiDrive.GetList(strPathID).Select(x => x.Name).OrderBy(x => x).ToArray();
@@ -57,9 +50,9 @@ namespace QuariBex.Tests
         {
             var item = UploadText("a.txt", "hello");
             Assert.Equal(new[] { "a.txt" }, Names("/"));
-            Assert.Equal("hello", DownloadText(item));
+            Assert.Equal("hello", CloudText.Download(item));
             item.Update(new MemoryStream(Encoding.UTF8.GetBytes("changed")));
-            Assert.Equal("changed", DownloadText(item));
+            Assert.Equal("changed", CloudText.Download(item));
             item.Delete();
             Assert.Empty(Names("/"));
         }

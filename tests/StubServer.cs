@@ -66,4 +66,17 @@ namespace QuariBex.Tests
             oAuth.Login();
         }
     }
+
+    public static class CloudText
+    {
+        /// <summary>
+        /// Downloads an item of any provider and reads it as UTF-8 text.
+        /// </summary>
+        public static string Download(ICloudStorageItem item)
+        {
+            var stream = new MemoryStream();
+            item.Download(stream);
+            return System.Text.Encoding.UTF8.GetString(stream.ToArray());
+        }
+    }
 }
