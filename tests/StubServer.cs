@@ -18,7 +18,7 @@ namespace QuariBex.Tests
 
         public StubServer(string strScript, params string[] hosts)
         {
-            string strDir = AppDomain.CurrentDomain.BaseDirectory;
+            string strDir = Path.GetDirectoryName(typeof(StubServer).Assembly.Location);
             while (!Directory.Exists(Path.Combine(strDir, "stubs")))
                 strDir = Path.GetDirectoryName(strDir);
             _process = Process.Start(new ProcessStartInfo("python3", Path.Combine(strDir, "stubs", strScript))

@@ -39,7 +39,7 @@ namespace QuariBex.Tests
 
         private static string StubDir()
         {
-            string strDir = AppDomain.CurrentDomain.BaseDirectory;
+            string strDir = Path.GetDirectoryName(typeof(StubServer).Assembly.Location);
             while (!Directory.Exists(Path.Combine(strDir, "stubs")))
                 strDir = Path.GetDirectoryName(strDir);
             return Path.Combine(strDir, "stubs");

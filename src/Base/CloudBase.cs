@@ -1074,7 +1074,11 @@ namespace QuariBex.Base
                     {
                         nReadCount = requestStream.Read(aData, 0, aData.Length);
                         nWorkCount += nReadCount;
-                        webStream.Write(aData, 0, nReadCount);
+                        if (nReadCount > 0)
+                        {
+                            // Mono sends its buffered body again on a write of no bytes.
+                            webStream.Write(aData, 0, nReadCount);
+                        }
                         OnWorkingProgress(HttpWorkType.Sending, httpRequestContext, nWorkCount, requestStream.Length);
                     } while (nReadCount > 0);
 
