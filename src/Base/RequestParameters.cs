@@ -64,7 +64,7 @@ namespace QuariBex.Base
         /// Adds a file part to the multipart/form-data body; the stream is read from its start when
         /// Stream is built.
         /// </summary>
-        public void AddStream(string strName, string strFileName, Stream stream, string strContentType, string strContentTransferEncoding, string strCharset, bool fLeaveOpen)
+        public void AddStream(string strName, string strFileName, Stream stream, string strContentType, string strContentTransferEncoding, string strCharset, bool fLeaveOpen = false)
         {
             _parts.Add(new KeyValuePair<string, object>("Content-Disposition: form-data; name=\"" + strName + "\"; filename=\"" + Path.GetFileName(strFileName) +
                 "\"\r\nContent-Type: " + (string.IsNullOrEmpty(strContentType) ? "application/octet-stream" : strContentType) + "\r\n\r\n", stream));

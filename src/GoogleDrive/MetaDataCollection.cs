@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace QuariBex.GoogleDrive
+{
+	public class MetaDataCollection : List<MetaData>
+	{
+	}
+}
