@@ -1,0 +1,94 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using QuariBex.Base;
+using Xunit;
+
+namespace QuariBex.Tests
+{
+    public class GoogleDriveTests : IDisposable
+    {
+        private readonly StubServer _server = new StubServer("googledrive_stub.py", "www.googleapis.com", "accounts.google.com");
+        private readonly GoogleDrive.GoogleDrive _drive = new GoogleDrive.GoogleDrive();
+
+        public GoogleDriveTests()
+        {
+            _drive.Authenticator.ClientID = "client-id";
+            _drive.Authenticator.ClientSecret = "client-secret";
+            _drive.Authenticator.OAuthPanel = new RedirectPanel();
+            _drive.Open();
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+        }
+
+        private GoogleDrive.GoogleDriveItem UploadText(string strName, string strText)
+        {
+            var item = _drive.RootFolders[0].Items.InsertFile(strName, new MemoryStream(Encoding.UTF8.GetBytes(strText)));
+            item.Upload();
+            return item;
+        }
+
+        private string[] Names(string strFolderID)
+        {
+            return _drive.GetList(strFolderID).Select(x => x.Name).OrderBy(x => x).ToArray();
+        }
+
+        [Fact]
+        public void OpenSignsInAndCloseEnds()
+        {
+            Assert.True(_drive.Active);
+            _drive.Close();
+            Assert.False(_drive.Active);
+        }
+
+        [Fact]
+        public void UploadListDownloadUpdateDelete()
+        {
+            var item = UploadText("a.txt", "hello");
+            Assert.Equal(new[] { "a.txt" }, Names("root"));
+            Assert.Equal("hello", CloudText.Download(item));
+            item.Update(new MemoryStream(Encoding.UTF8.GetBytes("changed")));
+            Assert.Equal("changed", CloudText.Download(item));
+            item.Delete();
+            Assert.Empty(Names("root"));
+        }
+
+        [Fact]
+        public void FoldersRenameAndFileTime()
+        {
+            var folder = _drive.RootFolders[0].Items.InsertDirectory("dir");
+            folder.Upload();
+            var item = UploadText("b.txt", "data");
+            item.Rename("c.txt");
+            Assert.Equal(new[] { "c.txt", "dir" }, Names("root"));
+            var time = new DateTime(2020, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+            item.SetFileTime(null, time);
+            Assert.Equal(time, _drive.GetList("root")["c.txt"].LastModifiedDateTime.Value.ToUniversalTime());
+            item.Delete();
+            folder.Delete();
+            Assert.Empty(Names("root"));
+        }
+
+        [Fact]
+        public void ShareAndStorageInfoWhileCopyAndMoveAreRefused()
+        {
+            var item = UploadText("d.txt", "12345");
+            Assert.Contains(item.MetaData.ID, item.GetShare().Link);
+            Assert.Throws<NotSupportedException>(() => item.Copy("e.txt"));
+            Assert.Throws<NotSupportedException>(() => item.Move("dir"));
+            var info = _drive.GetStorageInfo();
+            Assert.Equal(1000000 - 5, info.Remaining);
+        }
+
+        [Fact]
+        public void MissingFileReachesTheCallerAsCloudWebException()
+        {
+            var error = Assert.Throws<CloudWebException>(() => _drive.GetMetaData("nowhere"));
+            Assert.Contains("File not found", error.Message);
+        }
+    }
+}
