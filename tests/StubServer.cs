@@ -18,10 +18,7 @@ namespace QuariBex.Tests
 
         public StubServer(string strScript, params string[] hosts)
         {
-            string strDir = Path.GetDirectoryName(typeof(StubServer).Assembly.Location);
-            while (!Directory.Exists(Path.Combine(strDir, "stubs")))
-                strDir = Path.GetDirectoryName(strDir);
-            _process = Process.Start(new ProcessStartInfo("python3", Path.Combine(strDir, "stubs", strScript))
+            _process = Process.Start(new ProcessStartInfo("python3", Path.Combine(StubDir(), strScript))
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true
@@ -31,6 +28,17 @@ namespace QuariBex.Tests
         }
 
         public int Port { get; private set; }
+
+        /// <summary>
+        /// The stubs/ folder of the checkout, found upwards from the test assembly.
+        /// </summary>
+        public static string StubDir()
+        {
+            string strDir = Path.GetDirectoryName(typeof(StubServer).Assembly.Location);
+            while (!Directory.Exists(Path.Combine(strDir, "stubs")))
+                strDir = Path.GetDirectoryName(strDir);
+            return Path.Combine(strDir, "stubs");
+        }
 
         public void Dispose()
         {

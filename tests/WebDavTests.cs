@@ -27,7 +27,7 @@ namespace QuariBex.Tests
             listener.Stop();
             Run("htpasswd", "-bc " + _dir + "/htpasswd user secret");
             Run("chown", "-R www-data " + _dir);
-            string strConf = Path.Combine(StubDir(), "webdav-apache.conf");
+            string strConf = Path.Combine(StubServer.StubDir(), "webdav-apache.conf");
             Run("env", "WEBDAV_DIR=" + _dir + " WEBDAV_PORT=" + nPort + " apache2 -f " + strConf + " -k start");
             for (int i = 0; i < 100 && !File.Exists(_dir + "/apache.pid"); i++)
                 Thread.Sleep(100);
@@ -35,14 +35,6 @@ namespace QuariBex.Tests
             _webDav.Authenticator.UserName = "user";
             _webDav.Authenticator.UserPassword = "secret";
             _webDav.Open();
-        }
-
-        private static string StubDir()
-        {
-            string strDir = Path.GetDirectoryName(typeof(StubServer).Assembly.Location);
-            while (!Directory.Exists(Path.Combine(strDir, "stubs")))
-                strDir = Path.GetDirectoryName(strDir);
-            return Path.Combine(strDir, "stubs");
         }
 
         private static void Run(string strFile, string strArgs)
