@@ -85,20 +85,20 @@ namespace QuariBex.SkyDrive
                 // A flag is set only when its field is exactly 1; null, 0 or any other value
                 // leaves the flag clear, so an empty object yields no permissions.
                 return
-                    (BirthDay == 1 ? Permission.Birthday : 0) |
+                    (BirthDay == 1 ? Permission.BirthDay : 0) |
                     (Calendars == 1 ? Permission.Calendars : 0) |
                     (CalendarsUpdate == 1 ? Permission.CalendarsUpdate : 0) |
-                    (ContactsBirthDay == 1 ? Permission.ContactsBirthday : 0) |
+                    (ContactsBirthDay == 1 ? Permission.ContactsBirthDay : 0) |
                     (ContactsCreate == 1 ? Permission.ContactsCreate : 0) |
                     (ContactsCalendars == 1 ? Permission.ContactsCalendars : 0) |
                     (ContactsPhotos == 1 ? Permission.ContactsPhotos : 0) |
-                    (ContactsSkydrive == 1 ? Permission.ContactsShare : 0) |
+                    (ContactsSkydrive == 1 ? Permission.ContactsSkydrive : 0) |
                     (Emails == 1 ? Permission.Emails : 0) |
                     (EventsCreate == 1 ? Permission.EventsCreate : 0) |
                     (IMap == 1 ? Permission.IMap : 0) |
                     (PhoneNumbers == 1 ? Permission.PhoneNumbers : 0) |
                     (Photos == 1 ? Permission.Photos : 0) |
-                    (PostalAddresses == 1 ? Permission.PostalAddress : 0) |
+                    (PostalAddresses == 1 ? Permission.PostalAddresses : 0) |
                     (Share == 1 ? Permission.Share : 0) |
                     (OneDrive == 1 ? Permission.OneDrive : 0) |
                     (OneDriveUpdate == 1 ? Permission.OneDriveUpdate : 0) |

@@ -195,6 +195,13 @@ namespace QuariBex.SkyDrive
             MetaData newMetaData = UpdateItem(itemToRename.MetaData.ID, strNewName, itemToRename.Description);
             itemToRename.LoadFromMetaData(newMetaData);
         }
+        /// <summary>
+        /// (Not Supported) The item update of this API takes only a name and a description.
+        /// </summary>
+        public override void SetFileTime(SkyDriveItem itemToSet, DateTime? dateTimeCreated, DateTime? dateTimeLastModified)
+        {
+            throw new NotSupportedException("SetFileTime");
+        }
         public override ShareResult GetShare(SkyDriveItem itemToShare, ShareVisibility visibility = ShareVisibility.Public, int nShareValidityInMinutes = 0)
         {
             if (itemToShare == null)

@@ -1,0 +1,14 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace QuariBex.SkyDrive
+{
+    /// <summary>
+    /// Application referenced by item metadata (created by).
+    /// </summary>
+    [Serializable]
+    [DataContract]
+    public class ItemMetaDataApplication
+    {
+    }
+}
