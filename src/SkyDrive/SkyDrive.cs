@@ -94,7 +94,7 @@ namespace QuariBex.SkyDrive
             {
                 throw new ArgumentNullException("itemToCopy");
             }
-            MetaData md = CopyFile(itemToCopy.FullPath, strTarget);
+            MetaData md = CopyFile(itemToCopy.MetaData.ID, strTarget);
             SkyDriveItem newItem = new SkyDriveItem(null);
             newItem.LoadFromMetaData(md);
         }
@@ -156,7 +156,7 @@ namespace QuariBex.SkyDrive
             }
             else
             {
-                newMetaData = UpdateFile(itemToUpdate.MetaData.UploadLocation, itemToUpdate.Name);
+                newMetaData = UpdateFile(itemToUpdate.MetaData.UploadLocation, itemToUpdate.Name, itemToUpdate.LoadStream);
             }
             itemToUpdate.LoadFromMetaData(newMetaData);
         }

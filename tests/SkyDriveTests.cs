@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using QuariBex.Base;
+using Xunit;
+
+namespace QuariBex.Tests
+{
+    public class SkyDriveTests : IDisposable
+    {
+        private const string Root = "me/skydrive";
+        private readonly StubServer _server = new StubServer("skydrive_stub.py", "apis.live.net", "login.live.com", "api.onedrive.com");
+        private readonly SkyDrive.SkyDrive _drive = new SkyDrive.SkyDrive();
+        private readonly string _localFile = Path.GetTempFileName();
+
+        public SkyDriveTests()
+        {
+            _drive.Authenticator.ClientID = "client-id";
+            _drive.Authenticator.ClientSecret = "client-secret";
+            _drive.Authenticator.OAuthPanel = new RedirectPanel();
+            _drive.Open();
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+            File.Delete(_localFile);
+        }
+
+        /// <summary>
+        /// SkyDrive uploads read the item's local file, so the data goes through one.
+        /// </summary>
+        private SkyDrive.SkyDriveItem Upload(string strName, byte[] data)
+        {
+            File.WriteAllBytes(_localFile, data);
+            var item = _drive.RootFolders[0].Items.InsertFile(strName, _localFile);
+            item.Upload();
+            return item;
+        }
+
+        private string[] Names(string strFolderID)
+        {
+            return _drive.GetList(strFolderID).Select(x => x.Name).OrderBy(x => x).ToArray();
+        }
+
+        [Fact]
+        public void OpenSignsInAndCloseEnds()
+        {
+            Assert.True(_drive.Active);
+            _drive.Close();
+            Assert.False(_drive.Active);
+        }
+
+        [Fact]
+        public void UploadListDownloadUpdateDelete()
+        {
+            var item = Upload("a.txt", Encoding.UTF8.GetBytes("hello"));
+            Assert.Equal(new[] { "a.txt" }, Names(Root));
+            Assert.Equal("hello", CloudText.Download(item));
+            item.Update(new MemoryStream(Encoding.UTF8.GetBytes("changed")));
+            Assert.Equal("changed", CloudText.Download(item));
+            Assert.Equal(new[] { "a.txt" }, Names(Root));
+            item.Delete();
+            Assert.Empty(Names(Root));
+        }
+
+        [Fact]
+        public void FoldersRenameCopyAndMove()
+        {
+            var folder = _drive.RootFolders[0].Items.InsertDirectory("dir");
+            folder.Upload();
+            var item = Upload("b.txt", Encoding.UTF8.GetBytes("data"));
+            item.Rename("c.txt");
+            Assert.Equal(new[] { "c.txt", "dir" }, Names(Root));
+            item.Copy(folder.MetaData.ID);
+            Assert.Equal(new[] { "c.txt" }, Names(folder.MetaData.ID));
+            item.Move(folder.MetaData.ID);
+            Assert.Equal(new[] { "dir" }, Names(Root));
+            Assert.Equal(2, Names(folder.MetaData.ID).Length);
+            folder.Delete();
+            Assert.Empty(Names(Root));
+        }
+
+        [Fact]
+        public void LargeUploadGoesInChunksAndStorageInfoCountsIt()
+        {
+            var data = Enumerable.Range(0, 1024 * 1024 * 2 + 5).Select(x => (byte)x).ToArray();
+            var item = Upload("big.bin", data);
+            Assert.Equal((long?)data.Length, item.Size);
+            var stream = new MemoryStream();
+            item.Download(stream);
+            Assert.Equal(data, stream.ToArray());
+            var info = _drive.GetStorageInfo();
+            Assert.Equal(data.Length, info.Used);
+            Assert.Equal(10000000 - data.Length, info.Remaining);
+            Assert.Equal("Stub User", info.UserID);
+        }
+
+        [Fact]
+        public void ShareGivesTheReadLinkAndFileTimeIsRefused()
+        {
+            var item = Upload("d.txt", Encoding.UTF8.GetBytes("12345"));
+            Assert.Contains(item.MetaData.ID, item.GetShare().Link);
+            Assert.Throws<NotSupportedException>(() => item.SetFileTime(null, DateTime.UtcNow));
+        }
+
+        [Fact]
+        public void MissingItemReachesTheCallerAsCloudWebException()
+        {
+            var error = Assert.Throws<CloudWebException>(() => _drive.GetList("folder.none"));
+            Assert.Contains("could not be found", error.Message);
+        }
+    }
+}
