@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using QuariBex.Base;
+using QuariBex.Stubs;
 using Xunit;
 
 namespace QuariBex.Tests

@@ -1,9 +1,7 @@
 using System;
-using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using QuariBex.Authentication;
 using QuariBex.Base;
 using QuariBex.Stubs;
 
@@ -44,34 +42,6 @@ namespace QuariBex.Tests
         {
             _process.Kill();
             _process.WaitForExit();
-        }
-    }
-
-    /// <summary>
-    /// Sign-in panel without a window: follows the authorize address to its redirect (the
-    /// callback, or the authorize page with #code= for an out-of-band callback) and hands the
-    /// result to the authenticator as the WinForms panel does with the callback.
-    /// </summary>
-    public class RedirectPanel : IOAuthPanel
-    {
-        public object BaseObject { get { return this; } }
-        public bool Opening { get; private set; }
-        public bool AsyncPanel { get { return true; } }
-
-        public void RequestForPanel(string strUrl, OAuthAuthenticator oAuth)
-        {
-            var request = (HttpWebRequest)WebRequest.Create(strUrl);
-            request.AllowAutoRedirect = false;
-            string strLocation;
-            using (var response = request.GetResponse())
-                strLocation = response.Headers["Location"];
-            var location = new Uri(new Uri(strUrl), strLocation);
-            NameValueCollection query = System.Web.HttpUtility.ParseQueryString(location.Query);
-            if (location.Fragment.StartsWith("#code"))
-                query.Add("code", location.Fragment.Substring(6));
-            oAuth.ReadResultQuery(query);
-            oAuth.GetAuthTokens();
-            oAuth.Login();
         }
     }
 
