@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using QuariBex.Base;
 using Xunit;
 
 namespace QuariBex.Tests
@@ -90,6 +91,23 @@ namespace QuariBex.Tests
             Assert.Equal(new[] { "dir" }, Names("/"));
             folder.Delete();
             Assert.Empty(Names("/"));
+        }
+
+        [Fact]
+        public void CopyMoveShareRefusedAndStorageInfoEmpty()
+        {
+            var item = UploadText("d.txt", "12345");
+            Assert.Throws<NotSupportedException>(() => item.Copy("/e.txt"));
+            Assert.Throws<NotSupportedException>(() => item.Move("/dir"));
+            Assert.Throws<NotSupportedException>(() => item.GetShare());
+            Assert.Equal(0, _webDav.GetStorageInfo().Total);
+        }
+
+        [Fact]
+        public void MissingFolderReachesTheCaller()
+        {
+            var error = Assert.Throws<CloudWebException>(() => _webDav.GetList("/nowhere/"));
+            Assert.Contains("404", error.Message);
         }
     }
 }
