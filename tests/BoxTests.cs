@@ -88,6 +88,15 @@ namespace QuariBex.Tests
         }
 
         [Fact]
+        public void RefusedAccessTokenIsRefreshedAndTheCallRepeated()
+        {
+            string strOld = _box.Authenticator.GetValues("access_token");
+            StubServer.ExpireHeader(_box);
+            Assert.Empty(Names("0"));
+            Assert.NotEqual(strOld, _box.Authenticator.GetValues("access_token"));
+        }
+
+        [Fact]
         public void ChangedFileRefusesAStaleUpdate()
         {
             var item = UploadText("f.txt", "one");

@@ -86,6 +86,16 @@ namespace QuariBex.Tests
         }
 
         [Fact]
+        public void RefusedAccessTokenIsRefreshedAndTheCallRepeated()
+        {
+            string strOld = _hiDrive.Authenticator.GetValues("access_token");
+            _hiDrive.Authenticator.Values["access_token"] = "expired";
+            Assert.Empty(Names("/"));
+            Assert.NotEqual("expired", _hiDrive.Authenticator.GetValues("access_token"));
+            Assert.NotEqual(strOld, _hiDrive.Authenticator.GetValues("access_token"));
+        }
+
+        [Fact]
         public void MissingFileReachesTheCallerAsCloudWebException()
         {
             var error = Assert.Throws<CloudWebException>(() => _hiDrive.GetList("/nowhere"));

@@ -106,6 +106,15 @@ namespace QuariBex.Tests
         }
 
         [Fact]
+        public void RefusedAccessTokenIsRefreshedAndTheCallRepeated()
+        {
+            string strOld = _drive.Authenticator.GetValues("access_token");
+            StubServer.ExpireHeader(_drive);
+            Assert.Empty(Names("root"));
+            Assert.NotEqual(strOld, _drive.Authenticator.GetValues("access_token"));
+        }
+
+        [Fact]
         public void MissingItemReachesTheCallerAsCloudWebException()
         {
             var error = Assert.Throws<CloudWebException>(() => _drive.GetList("nowhere"));

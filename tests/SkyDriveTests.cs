@@ -107,6 +107,16 @@ namespace QuariBex.Tests
         }
 
         [Fact]
+        public void RefusedAccessTokenIsRefreshedAndTheCallRepeated()
+        {
+            string strOld = _drive.Authenticator.GetValues("access_token");
+            _drive.Authenticator.Values["access_token"] = "expired";
+            Assert.Empty(Names(Root));
+            Assert.NotEqual("expired", _drive.Authenticator.GetValues("access_token"));
+            Assert.NotEqual(strOld, _drive.Authenticator.GetValues("access_token"));
+        }
+
+        [Fact]
         public void MissingItemReachesTheCallerAsCloudWebException()
         {
             var error = Assert.Throws<CloudWebException>(() => _drive.GetList("folder.none"));

@@ -38,6 +38,16 @@ namespace QuariBex.Tests
             return Path.Combine(strDir, "stubs");
         }
 
+        /// <summary>
+        /// Puts a token that the stand-in refuses into the bearer header that the provider keeps
+        /// in its protected HeaderParam.
+        /// </summary>
+        public static void ExpireHeader(object drive)
+        {
+            var header = drive.GetType().GetProperty("HeaderParam", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            ((Authentication.OAuthInitParam)header.GetValue(drive)).Value = "Bearer expired";
+        }
+
         public void Dispose()
         {
             _process.Kill();
