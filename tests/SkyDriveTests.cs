@@ -71,6 +71,9 @@ namespace QuariBex.Tests
         {
             var folder = _drive.RootFolders[0].Items.InsertDirectory("dir");
             folder.Upload();
+            folder.Description = "papers";
+            folder.Update();
+            Assert.Equal("papers", _drive.GetList(Root)["dir"].Description);
             var item = Upload("b.txt", Encoding.UTF8.GetBytes("data"));
             item.Rename("c.txt");
             Assert.Equal(new[] { "c.txt", "dir" }, Names(Root));

@@ -152,7 +152,7 @@ namespace QuariBex.SkyDrive
             MetaData newMetaData = null;
             if (ItemType.Folder == itemToUpdate.ItemType)
             {
-                newMetaData = UpdateItem(itemToUpdate.ParentFolderUrl, itemToUpdate.Name, itemToUpdate.Description);
+                newMetaData = UpdateItem(itemToUpdate.MetaData.ID, itemToUpdate.Name, itemToUpdate.Description);
             }
             else
             {
