@@ -4,7 +4,7 @@ create/copy/update/delete of files and folders, and shared links. Items are kept
 "0" as the root folder. Not Box."""
 import copy, datetime, email, email.policy, itertools, json, os, sys
 sys.path.insert(0, os.path.dirname(os.path.abspath(__file__)))
-from oauth_stub import OAuthHandler, serve
+from oauth_stub import ApiHandler, serve
 
 QUOTA = 10 * 1024 ** 3
 ids = itertools.count(100)
@@ -19,7 +19,7 @@ class Missing(Exception):
     pass
 
 
-class Handler(OAuthHandler):
+class Handler(ApiHandler):
     def meta(self, item):
         md = {k: v for k, v in item.items() if k not in ("data", "parent")}
         if item["parent"] is not None:
@@ -54,21 +54,8 @@ class Handler(OAuthHandler):
         return {k: v.get_filename() if k == "filename" else v.get_payload(decode=True).decode() for k, v in parts.items()}, \
             parts["filename"].get_payload(decode=True)
 
-    def do_GET(self):
-        if self.path.startswith("/api/oauth2/authorize"):
-            return self.authorize()
-        self.dispatch("GET")
-
-    def do_POST(self):
-        if self.path == "/oauth2/token":
-            return self.token(self.body())
-        self.dispatch("POST")
-
-    def do_PUT(self):
-        self.dispatch("PUT")
-
-    def do_DELETE(self):
-        self.dispatch("DELETE")
+    authorize_path = "/api/oauth2/authorize"
+    token_path = "/oauth2/token"
 
     def dispatch(self, method):
         raw = self.body()

@@ -4,7 +4,7 @@ it: about, file listing by parent, metadata get and PATCH (title, modifiedDate),
 permission insert. Items are kept in memory with "root" as the top folder. Not Google Drive."""
 import itertools, json, os, re, sys, time, urllib.parse
 sys.path.insert(0, os.path.dirname(os.path.abspath(__file__)))
-from oauth_stub import OAuthHandler, serve
+from oauth_stub import ApiHandler, serve
 
 ids = itertools.count(100)
 FOLDER = "application/vnd.google-apps.folder"
@@ -25,25 +25,9 @@ def meta(item):
     return md
 
 
-class Handler(OAuthHandler):
-    def do_GET(self):
-        if self.path.startswith("/o/oauth2/auth"):
-            return self.authorize()
-        self.dispatch("GET")
-
-    def do_POST(self):
-        if self.path.startswith("/o/oauth2/token"):
-            return self.token(self.body())
-        self.dispatch("POST")
-
-    def do_PUT(self):
-        self.dispatch("PUT")
-
-    def do_PATCH(self):
-        self.dispatch("PATCH")
-
-    def do_DELETE(self):
-        self.dispatch("DELETE")
+class Handler(ApiHandler):
+    authorize_path = "/o/oauth2/auth"
+    token_path = "/o/oauth2/token"
 
     def parts(self, raw):
         boundary = self.headers["Content-Type"].split("boundary=")[1].encode()

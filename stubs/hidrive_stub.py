@@ -5,7 +5,7 @@ download and delete, file and dir rename, and meta PATCH of mtime. Items are kep
 both are given. Not HiDrive."""
 import itertools, os, sys, time, urllib.parse
 sys.path.insert(0, os.path.dirname(os.path.abspath(__file__)))
-from oauth_stub import OAuthHandler, serve
+from oauth_stub import ApiHandler, serve
 
 ids = itertools.count(100)
 items = {"root": {"id": "root", "name": "", "type": "dir", "parent": None, "ctime": 0, "mtime": 0}}
@@ -15,7 +15,7 @@ class Missing(Exception):
     pass
 
 
-class Handler(OAuthHandler):
+class Handler(ApiHandler):
     def child(self, parent, name):
         for i in items.values():
             if i["parent"] == parent["id"] and i["name"] == name:
@@ -45,24 +45,8 @@ class Handler(OAuthHandler):
         items[item["id"]] = item
         return item
 
-    def do_GET(self):
-        if self.path.startswith("/oauth2/authorize"):
-            return self.authorize()
-        self.dispatch("GET")
-
-    def do_POST(self):
-        if self.path.startswith("/oauth2/token"):
-            return self.token(self.body())
-        self.dispatch("POST")
-
-    def do_PUT(self):
-        self.dispatch("PUT")
-
-    def do_PATCH(self):
-        self.dispatch("PATCH")
-
-    def do_DELETE(self):
-        self.dispatch("DELETE")
+    authorize_path = "/oauth2/authorize"
+    token_path = "/oauth2/token"
 
     def dispatch(self, method):
         raw = self.body()

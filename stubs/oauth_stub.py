@@ -1,9 +1,10 @@
 """Shared part of the stand-in cloud servers in stubs/: a plain OAuth 2 stand-in (authorize
 redirects to the callback with a fresh code, or for the out-of-band callback back to itself with
 #code=; token swaps a code or refresh token for a fresh access token after checking the client id
-and secret), bearer checks, and the start-up that binds 127.0.0.1 on a free port, prints the port
+and secret), bearer checks, the routing of sign-in and API requests, the chunks of an upload
+session, and the start-up that binds 127.0.0.1 on a free port, prints the port
 and serves until killed. Not a real provider."""
-import http.server, json, secrets, sys, tempfile, threading, urllib.parse
+import http.server, json, re, secrets, sys, tempfile, threading, urllib.parse
 
 
 class OAuthHandler(http.server.BaseHTTPRequestHandler):
@@ -71,6 +72,51 @@ class OAuthHandler(http.server.BaseHTTPRequestHandler):
             return True
         self.send(401, {"error": "invalid_token"})
         return False
+
+
+class ApiHandler(OAuthHandler):
+    """Routes GET of authorize_path and POST of token_path to the sign-in stand-in, and every
+    other request to the stub's dispatch(method)."""
+    authorize_path = token_path = None
+
+    def do_GET(self):
+        if self.path.startswith(self.authorize_path):
+            return self.authorize()
+        self.dispatch("GET")
+
+    def do_POST(self):
+        if self.path.startswith(self.token_path):
+            return self.token(self.body())
+        self.dispatch("POST")
+
+    def do_PUT(self):
+        self.dispatch("PUT")
+
+    def do_PATCH(self):
+        self.dispatch("PATCH")
+
+    def do_DELETE(self):
+        self.dispatch("DELETE")
+
+    def do_COPY(self):
+        self.dispatch("COPY")
+
+    def do_MOVE(self):
+        self.dispatch("MOVE")
+
+    def take_chunk(self, data, raw):
+        """Adds one Content-Range chunk to the bytes of an upload session. True once all of them
+        are there; otherwise it answers 202 with the next expected range, or 416 for a chunk out
+        of order."""
+        first, last, total = map(int, re.match(r"bytes (\d+)-(\d+)/(\d+)", self.headers["Content-Range"]).groups())
+        if first != len(data):
+            self.send(416, {"error": {"code": "invalidRange", "message": "Expected " + str(len(data))}})
+            return False
+        data.extend(raw)
+        if len(data) < total:
+            self.send(202, {"nextExpectedRanges": [str(len(data)) + "-"]})
+            return False
+        return True
 
 
 def serve(handler):

@@ -4,7 +4,7 @@ name, upload sessions with Content-Range chunks, download, folder creation, PATC
 fileSystemInfo, and delete. Items are kept in memory with "root" as the top folder. Not OneDrive."""
 import itertools, json, os, re, sys, time, urllib.parse
 sys.path.insert(0, os.path.dirname(os.path.abspath(__file__)))
-from oauth_stub import OAuthHandler, serve
+from oauth_stub import ApiHandler, serve
 
 API = "https://api.onedrive.com/v1.0"
 PAGE = 2
@@ -34,25 +34,9 @@ def store(parent, name, data):
     return item
 
 
-class Handler(OAuthHandler):
-    def do_GET(self):
-        if self.path.startswith("/oauth20_authorize.srf"):
-            return self.authorize()
-        self.dispatch("GET")
-
-    def do_POST(self):
-        if self.path.startswith("/oauth20_token.srf"):
-            return self.token(self.body())
-        self.dispatch("POST")
-
-    def do_PUT(self):
-        self.dispatch("PUT")
-
-    def do_PATCH(self):
-        self.dispatch("PATCH")
-
-    def do_DELETE(self):
-        self.dispatch("DELETE")
+class Handler(ApiHandler):
+    authorize_path = "/oauth20_authorize.srf"
+    token_path = "/oauth20_token.srf"
 
     def dispatch(self, method):
         raw = self.body()
@@ -106,14 +90,9 @@ class Handler(OAuthHandler):
         if self.headers.get("Authorization") or key not in sessions:
             return self.send(404, {"error": {"code": "itemNotFound", "message": "Upload session not found"}})
         parent, name, data = sessions[key]
-        first, last, total = map(int, re.match(r"bytes (\d+)-(\d+)/(\d+)", self.headers["Content-Range"]).groups())
-        if first != len(data):
-            return self.send(416, {"error": {"code": "invalidRange", "message": "Expected " + str(len(data))}})
-        data.extend(raw)
-        if len(data) < total:
-            return self.send(202, {"nextExpectedRanges": [str(len(data)) + "-"]})
-        del sessions[key]
-        self.send(201, meta(store(parent, name, bytes(data))))
+        if self.take_chunk(data, raw):
+            del sessions[key]
+            self.send(201, meta(store(parent, name, bytes(data))))
 
 
 if __name__ == "__main__":

@@ -4,7 +4,7 @@ name), metadata, download, shared read link, PUT of name and description, folder
 MOVE and DELETE. Items are kept in memory; "me/skydrive" names the top folder. Not SkyDrive."""
 import copy, itertools, json, os, re, sys, time, urllib.parse
 sys.path.insert(0, os.path.dirname(os.path.abspath(__file__)))
-from oauth_stub import OAuthHandler, serve
+from oauth_stub import ApiHandler, serve
 
 API = "https://apis.live.net/v5.0"
 DRIVE = "d1"
@@ -42,28 +42,9 @@ def upload_part(raw):
     return re.search(rb'filename="([^"]*)"', head).group(1).decode(), data[:-2]
 
 
-class Handler(OAuthHandler):
-    def do_GET(self):
-        if self.path.startswith("/oauth20_authorize.srf"):
-            return self.authorize()
-        self.dispatch("GET")
-
-    def do_POST(self):
-        if self.path.startswith("/oauth20_token.srf"):
-            return self.token(self.body())
-        self.dispatch("POST")
-
-    def do_PUT(self):
-        self.dispatch("PUT")
-
-    def do_DELETE(self):
-        self.dispatch("DELETE")
-
-    def do_COPY(self):
-        self.dispatch("COPY")
-
-    def do_MOVE(self):
-        self.dispatch("MOVE")
+class Handler(ApiHandler):
+    authorize_path = "/oauth20_authorize.srf"
+    token_path = "/oauth20_token.srf"
 
     def fail(self, code, message):
         self.send(code, {"error": {"code": code == 404 and "resource_not_found" or "request_invalid", "message": message}})
@@ -135,15 +116,10 @@ class Handler(OAuthHandler):
         if self.headers.get("Authorization") or key not in sessions:
             return self.fail(404, "Upload session not found")
         name, data = sessions[key]
-        first, last, total = map(int, re.match(r"bytes (\d+)-(\d+)/(\d+)", self.headers["Content-Range"]).groups())
-        if first != len(data):
-            return self.fail(416, "Expected " + str(len(data)))
-        data.extend(raw)
-        if len(data) < total:
-            return self.send(202, {"nextExpectedRanges": [str(len(data)) + "-"]})
-        del sessions[key]
-        stored = store(ROOT, name, bytes(data))
-        self.send(201, {"id": stored["id"].split(".")[-1], "parentReference": {"driveId": DRIVE}})
+        if self.take_chunk(data, raw):
+            del sessions[key]
+            stored = store(ROOT, name, bytes(data))
+            self.send(201, {"id": stored["id"].split(".")[-1], "parentReference": {"driveId": DRIVE}})
 
 
 if __name__ == "__main__":
