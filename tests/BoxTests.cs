@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using QuariBex.Base;
-using QuariBex.Stubs;
 using Xunit;
 
 namespace QuariBex.Tests
@@ -15,10 +14,7 @@ namespace QuariBex.Tests
 
         public BoxTests()
         {
-            _box.Authenticator.ClientID = "client-id";
-            _box.Authenticator.ClientSecret = "client-secret";
-            _box.Authenticator.OAuthPanel = new RedirectPanel();
-            _box.Open();
+            StubServer.SignIn(_box);
         }
 
         public void Dispose()

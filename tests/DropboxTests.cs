@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using QuariBex.Base;
-using QuariBex.Stubs;
 using Xunit;
 
 namespace QuariBex.Tests
@@ -15,10 +14,7 @@ namespace QuariBex.Tests
 
         public DropboxTests()
         {
-            _dropbox.Authenticator.ClientID = "client-id";
-            _dropbox.Authenticator.ClientSecret = "client-secret";
-            _dropbox.Authenticator.OAuthPanel = new RedirectPanel();
-            _dropbox.Open();
+            StubServer.SignIn(_dropbox);
         }
 
         public void Dispose()

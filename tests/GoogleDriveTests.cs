@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using QuariBex.Base;
-using QuariBex.Stubs;
 using Xunit;
 
 namespace QuariBex.Tests
@@ -15,10 +14,7 @@ namespace QuariBex.Tests
 
         public GoogleDriveTests()
         {
-            _drive.Authenticator.ClientID = "client-id";
-            _drive.Authenticator.ClientSecret = "client-secret";
-            _drive.Authenticator.OAuthPanel = new RedirectPanel();
-            _drive.Open();
+            StubServer.SignIn(_drive);
         }
 
         public void Dispose()

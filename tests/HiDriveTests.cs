@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using QuariBex.Base;
-using QuariBex.Stubs;
 using Xunit;
 
 namespace QuariBex.Tests
@@ -15,10 +14,7 @@ namespace QuariBex.Tests
 
         public HiDriveTests()
         {
-            _hiDrive.Authenticator.ClientID = "client-id";
-            _hiDrive.Authenticator.ClientSecret = "client-secret";
-            _hiDrive.Authenticator.OAuthPanel = new RedirectPanel();
-            _hiDrive.Open();
+            StubServer.SignIn(_hiDrive);
         }
 
         public void Dispose()

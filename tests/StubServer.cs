@@ -39,6 +39,18 @@ namespace QuariBex.Tests
         }
 
         /// <summary>
+        /// Opens a provider with the client id and secret that the stand-ins accept, signing in
+        /// through the windowless RedirectPanel.
+        /// </summary>
+        public static void SignIn(CloudOAuthStorageBase drive)
+        {
+            drive.Authenticator.ClientID = "client-id";
+            drive.Authenticator.ClientSecret = "client-secret";
+            drive.Authenticator.OAuthPanel = new RedirectPanel();
+            drive.Open();
+        }
+
+        /// <summary>
         /// Puts a token that the stand-in refuses into the bearer header that the provider keeps
         /// in its protected HeaderParam.
         /// </summary>
