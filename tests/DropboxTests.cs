@@ -101,5 +101,68 @@ namespace QuariBex.Tests
             var error = Assert.Throws<CloudWebException>(() => _dropbox.DeleteItem("/missing.txt"));
             Assert.Contains("Conflict", error.Message);
         }
+
+        [Fact]
+        public void RootListSyncsDeletesAndRefreshes()
+        {
+            UploadText("s1.txt", "1");
+            UploadText("s2.txt", "2");
+            var items = _dropbox.RootFolders[0].Items;
+            items.Refresh();
+            Assert.Equal(2, _dropbox.RootFolders[0].Items.Count);
+            items.DeleteItem("s2.txt");
+            ((ISynchronizable)_dropbox.RootFolders).SyncToServer();
+            Assert.Equal(new[] { "s1.txt" }, Names("/"));
+        }
+
+        [Fact]
+        public void RefusedTokensTestAsInvalid()
+        {
+            var second = new Dropbox.Dropbox();
+            second.Authenticator.SetTokens("access_token=bogus");
+            Assert.Equal(TokensValidation.InvalidTokensOrExpired, second.TestTokens());
+        }
+
+        [Fact]
+        public void BeforeHttpRequestSeesEachRequestAndAHandledOneIsNotSent()
+        {
+            var urls = new System.Collections.Generic.List<string>();
+            bool fAnswer = false;
+            _dropbox.BeforeHttpRequest += (object sender, HttpRequestContext context, ref bool fHandled) =>
+            {
+                urls.Add(context.Method + " " + context.Url);
+                if (fHandled = fAnswer)
+                    ((CloudStringStream)context.ResponseStream).StringData = "{}";
+            };
+            UploadText("h.txt", "x");
+            Assert.Contains(urls, x => x.StartsWith("POST ") && x.Contains("/files/upload"));
+            fAnswer = true;
+            _dropbox.DeleteItem("/h.txt");
+            fAnswer = false;
+            Assert.Equal(new[] { "h.txt" }, Names("/"));
+        }
+
+        [Fact]
+        public void ModelessWinformsPanelSignsInWhenTheBrowserReachesTheCallback()
+        {
+            var form = new Authentication.OAuthDefaultForm();
+            var second = new Dropbox.Dropbox();
+            second.Authenticator.ClientID = "client-id";
+            second.Authenticator.ClientSecret = "client-secret";
+            second.Authenticator.OAuthPanel = new Authentication.OAuthWinformsPanel { ShowModal = false, Form = form, Browser = form.WebBrowser };
+            // A modal form would block the test: it is closed at once, and the asserts then fail.
+            form.Load += (sender, e) => { if (form.Modal) form.DialogResult = System.Windows.Forms.DialogResult.Cancel; };
+            second.Open();
+            Assert.True(form.Visible);
+            Assert.False(form.Modal);
+            var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(second.Authenticator.AuthorizationUrl + "?redirect_uri=" + Uri.EscapeDataString(second.Authenticator.CallbackUrl));
+            request.AllowAutoRedirect = false;
+            string strCallback;
+            using (var response = request.GetResponse())
+                strCallback = response.Headers["Location"];
+            typeof(System.Windows.Forms.WebBrowser).GetMethod("OnNavigated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(form.WebBrowser, new object[] { new System.Windows.Forms.WebBrowserNavigatedEventArgs(new Uri(strCallback)) });
+            Assert.True(second.Active);
+        }
     }
 }

@@ -97,5 +97,13 @@ namespace QuariBex.Tests
             var error = Assert.Throws<CloudWebException>(() => _drive.GetMetaData("nowhere"));
             Assert.Contains("File not found", error.Message);
         }
+
+        [Fact]
+        public void RefusedRefreshEndsAsInvalidTokens()
+        {
+            var second = new GoogleDrive.GoogleDrive();
+            second.Authenticator.SetTokens("access_token=bogus&refresh_token=bogus");
+            Assert.Equal(TokensValidation.InvalidTokensOrExpired, second.TestTokens());
+        }
     }
 }

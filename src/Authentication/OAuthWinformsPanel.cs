@@ -62,6 +62,9 @@ namespace QuariBex.Authentication
             StartPosition =                 parent.StartPosition;
             CancelButtonText =              parent.CancelButtonText;
             ZoomOps =                       parent.ZoomOps;
+            ShowModal =                     parent.ShowModal;
+            ShowCancelButton =              parent.ShowCancelButton;
+            Parent =                        parent.Parent;
         }        
 
         /// <summary>

@@ -954,6 +954,11 @@ namespace QuariBex.Base
                     {
                         strUrl += (strUrl.IndexOf('?') > -1 ? "&" : "?") + "nocache=" + Guid.NewGuid();
                     }
+                    // A handler that sets fHandled has answered the request itself, so it is not sent.
+                    if (OnBeforeHttpRequest(new HttpRequestContext() { Method = strMethod, RequestInfo = httpRequestInfo, RequestStream = requestStream, ResponseStream = responseStream, Url = strUrl }))
+                    {
+                        return null;
+                    }
                     HttpWebRequest httpWebRequest = WebRequest.Create(strUrl) as HttpWebRequest;
 
 
@@ -1019,7 +1024,7 @@ namespace QuariBex.Base
                     try
                     {
                         _enableAntiFreeze = false;
-                        if (nRefreshCount == 0 && webException.Response != null && ((HttpWebResponse)webException.Response).StatusCode == HttpStatusCode.Unauthorized && InternalRefreshAccess())
+                        if (nRefreshCount == 0 && !httpRequestInfo.DontSendAuthorization && webException.Response != null && ((HttpWebResponse)webException.Response).StatusCode == HttpStatusCode.Unauthorized && InternalRefreshAccess())
                         {
                             nRefreshCount++;
                             strUrl = strReloadUrl;

@@ -50,6 +50,10 @@ namespace QuariBex.Base
                         return TokensValidation.InvalidTokensOrExpired;
                     }
                 }
+                if (ex is CloudWebException && ((CloudWebException)ex).StatusCode == HttpStatusCode.Unauthorized)
+                {
+                    return TokensValidation.InvalidTokensOrExpired;
+                }
 
                 return TokensValidation.UnableToValidate;
             }

@@ -421,11 +421,18 @@ namespace QuariBex.Base
         }
 
         /// <summary>
-        /// Refresh the items information from the server
+        /// Refresh the items information from the server: a folder item drops its items, and a
+        /// root folder's list is emptied to be fetched again on the next read.
         /// </summary>
         public virtual void Refresh()
         {
-            ((CloudStorageItem)Parent).Cleanup();
+            if (Parent is CloudStorageItem)
+            {
+                ((CloudStorageItem)Parent).Cleanup();
+                return;
+            }
+            Clear();
+            LoadedFromServer = false;
         }
 
         /// <summary>

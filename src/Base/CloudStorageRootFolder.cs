@@ -94,12 +94,13 @@ namespace QuariBex.Base
 
 
         /// <summary>
-        /// Posts each item's pending change in collection order. Every item must be a
-        /// CloudStorageItem, or the cast throws.
+        /// Posts each item's pending change in collection order, over a snapshot, since a deleted
+        /// item's Post removes it from the list. Every item must be a CloudStorageItem, or the cast
+        /// throws.
         /// </summary>
         public virtual void SyncToServer()
         {
-            foreach (object item in InternalItems)
+            foreach (object item in new System.Collections.ArrayList(InternalItems))
             {
                 ((CloudStorageItem)item).Post();
             }
