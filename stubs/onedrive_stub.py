@@ -1,7 +1,7 @@
 """Stand-in for the OneDrive v1.0 REST API (and its Live sign-in endpoints) as the OneDrive class
 calls it: drive quota, children listing (paged by @odata.nextLink), simple PUT upload by parent and
-name, upload sessions with Content-Range chunks, download, folder creation, PATCH of name and
-fileSystemInfo, and delete. Items are kept in memory with "root" as the top folder. Not OneDrive."""
+name, upload sessions with Content-Range chunks, download, folder creation, PATCH of name,
+fileSystemInfo and parentReference (move), action.copy, action.createLink and delete. Items are kept in memory with "root" as the top folder. Not OneDrive."""
 import itertools, json, os, re, sys, time, urllib.parse
 sys.path.insert(0, os.path.dirname(os.path.abspath(__file__)))
 from oauth_stub import ApiHandler, serve
@@ -34,6 +34,15 @@ def store(parent, name, data):
     return item
 
 
+def copy(item, parent):
+    new = dict(item, id=("d" if "folder" in item else "f") + str(next(ids)), parent=parent,
+               fileSystemInfo=dict(item.get("fileSystemInfo", {})))
+    items[new["id"]] = new
+    for child in [i for i in list(items.values()) if i["parent"] == item["id"]]:
+        copy(child, new["id"])
+    return new
+
+
 class Handler(ApiHandler):
     authorize_path = "/oauth20_authorize.srf"
     token_path = "/oauth20_token.srf"
@@ -48,7 +57,7 @@ class Handler(ApiHandler):
         if route == "/v1.0/drive":
             used = sum(len(i.get("data", b"")) for i in items.values())
             return self.send(200, {"id": "stub", "quota": {"total": 10000000, "used": used, "remaining": 10000000 - used}})
-        m = re.match(r"^/v1\.0/drive/items/([^/:]+)(?::/(.+):/upload\.createSession|/(children|content))?(?:/(.+)/content)?$", route)
+        m = re.match(r"^/v1\.0/drive/items/([^/:]+)(?::/(.+):/upload\.createSession|/(children|content|action\.copy|action\.createLink))?(?:/(.+)/content)?$", route)
         if not m or m.group(1) not in items:
             return self.send(404, {"error": {"code": "itemNotFound", "message": "Item does not exist"}})
         fid, session_name, sub, child = m.groups()
@@ -74,6 +83,17 @@ class Handler(ApiHandler):
             return self.send(201, meta(folder))
         if sub == "content" and method == "GET":
             return self.send(200, bytes(item.get("data", b"")), "application/octet-stream")
+        if sub in ("action.copy", None) and "parentReference" in raw.decode():
+            target = json.loads(raw)["parentReference"]["id"]
+            if target not in items or "folder" not in items[target]:
+                return self.send(404, {"error": {"code": "itemNotFound", "message": "Target does not exist"}})
+            if sub:
+                return self.send(202, meta(copy(item, target)))
+            item["parent"] = target
+            return self.send(200, meta(item))
+        if sub == "action.createLink":
+            link = dict(json.loads(raw), webUrl="https://1drv.ms/" + fid + "/" + urllib.parse.quote(item["name"]))
+            return self.send(201, {"id": "link-" + str(next(ids)), "link": link})
         if sub is None and method == "PATCH":
             fields = json.loads(raw)
             item["name"] = fields.get("name") or item["name"]

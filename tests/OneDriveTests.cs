@@ -93,12 +93,20 @@ namespace QuariBex.Tests
         }
 
         [Fact]
-        public void CopyMoveAndShareAreNotImplemented()
+        public void CopyMoveAndShare()
         {
+            var folder = _drive.RootFolders[0].Items.InsertDirectory("dir");
+            folder.Upload();
             var item = Upload("d.txt", Encoding.UTF8.GetBytes("12345"));
-            Assert.Throws<NotImplementedException>(() => item.Copy("root"));
-            Assert.Throws<NotImplementedException>(() => item.Move("root"));
-            Assert.Throws<NotImplementedException>(() => item.GetShare());
+            item.Copy(folder.MetaData.ID);
+            var copy = folder.Items["d.txt"];
+            Assert.NotEqual(item.MetaData.ID, copy.MetaData.ID);
+            Assert.Equal("12345", CloudText.Download(copy));
+            Assert.Contains(item.MetaData.ID, item.GetShare().Link);
+            var other = Upload("e.txt", new byte[] { 1 });
+            other.Move(folder.MetaData.ID);
+            Assert.Equal(new[] { "d.txt", "dir" }, Names("root"));
+            Assert.Equal(new[] { "d.txt", "e.txt" }, Names(folder.MetaData.ID));
         }
 
         [Fact]

@@ -297,7 +297,22 @@ namespace QuariBex.OneDrive
         public override ShareResult GetShare(OneDriveItem itemToShare,
             ShareVisibility visibility = ShareVisibility.Public, int nShareValidityInMinutes = 0)
         {
-            throw new NotImplementedException("GetShare");
+            if (itemToShare == null)
+                throw new ArgumentNullException("itemToShare");
+
+            RequiredActiveState();
+
+            // A public share is a view link for anyone; any other visibility keeps the link
+            // within the organization.
+            SharingLink sharingLink = new SharingLink
+            {
+                Type = SharingLinkType.View,
+                Scope = visibility == ShareVisibility.Public ? SharingLinkScope.Anonymous : SharingLinkScope.Organization
+            };
+            Permission permission = JsonComponentUtil.LoadFromJson<Permission>(
+                Post(ApiBase + "/drive/items/" + itemToShare.MetaData.ID + "/action.createLink",
+                    JsonComponentUtil.GetJsonFrom(sharingLink, true), new HttpRequestInfo() { ContentType = "application/json" }), this);
+            return new ShareResult { Link = permission.Link.WebUrl, Visibility = visibility };
         }
 
         /// <summary>
@@ -528,12 +543,28 @@ namespace QuariBex.OneDrive
 
         protected MetaData CopyFile(string strSource, string strTargetFolder)
         {
-            throw new NotImplementedException("CopyFile");
+            if (string.IsNullOrEmpty(strSource))
+                throw new ArgumentNullException("strSource");
+
+            RequiredActiveState();
+
+            // The copy is made in the folder that the parentReference names.
+            return JsonComponentUtil.LoadFromJson<MetaData>(
+                Post(ApiBase + "/drive/items/" + strSource + "/action.copy",
+                    JsonComponentUtil.GetJsonFrom(new ParentReferenceInfo(strTargetFolder), true), new HttpRequestInfo() { ContentType = "application/json" }), this);
         }
 
         public MetaData MoveFile(string strSource, string strTargetFolder)
         {
-            throw new NotImplementedException("MoveFile");
+            if (string.IsNullOrEmpty(strSource))
+                throw new ArgumentNullException("strSource");
+
+            RequiredActiveState();
+
+            // A move is an update of the item's parentReference.
+            return JsonComponentUtil.LoadFromJson<MetaData>(
+                base.Patch(ApiBase + "/drive/items/" + strSource,
+                    JsonComponentUtil.GetJsonFrom(new ParentReferenceInfo(strTargetFolder), true), new HttpRequestInfo() { ContentType = "application/json" }), this);
         }
 
         protected T GetValueObject<T>(string strUrl)
