@@ -1,5 +1,5 @@
 """Stand-in for the Box Content API 2.0 (and its OAuth 2 endpoints) as the BoxDrive class calls
-it: users/me, folder items, multipart upload and new version (with If-Match), content download,
+it: users/me, file and folder information, folder items, search by name, multipart upload and new version (with If-Match), content download,
 create/copy/update/delete of files and folders, and shared links. Items are kept in memory with
 "0" as the root folder. Not Box."""
 import copy, datetime, email, email.policy, itertools, json, os, sys
@@ -76,6 +76,14 @@ class Handler(ApiHandler):
             self.item("folder", route[1])
             entries = [self.meta(i) for i in items.values() if i["parent"] == route[1]]
             return self.send(200, {"total_count": len(entries), "entries": entries, "offset": 0, "limit": 1000})
+        if method == "GET" and route[0] in ("files", "folders") and len(route) == 2:
+            return self.send(200, self.meta(self.item(route[0][:-1], route[1])))
+        if method == "GET" and route == ["search"]:
+            p = self.params()
+            found = [self.meta(i) for i in items.values() if i["parent"] and p["query"].lower() in i["name"].lower()]
+            start = int(p.get("offset", 0))
+            page = found[start:start + int(p.get("limit", 200))]
+            return self.send(200, {"total_count": len(found), "entries": page, "offset": start, "limit": len(page)})
         if method == "GET" and route[0] == "files" and route[2:] == ["content"]:
             return self.send(200, self.item("file", route[1])["data"], "application/octet-stream")
         if method == "POST" and route == ["files", "content"]:

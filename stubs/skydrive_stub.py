@@ -1,8 +1,8 @@
 """Stand-in for the Live v5.0 REST API (with its Live sign-in and the v1.0 upload session) as the
-SkyDrive class calls it: user, quota, folder listing, multipart upload (POST new, PUT over the same
+SkyDrive class calls it: user, user picture (a plain PNG drawn here), quota, folder listing, search by name, multipart upload (POST new, PUT over the same
 name), metadata, download, shared read link, PUT of name and description, folder creation, COPY,
 MOVE and DELETE. Items are kept in memory; "me/skydrive" names the top folder. Not SkyDrive."""
-import copy, itertools, json, os, re, sys, time, urllib.parse
+import copy, itertools, json, os, re, struct, sys, time, urllib.parse, zlib
 sys.path.insert(0, os.path.dirname(os.path.abspath(__file__)))
 from oauth_stub import ApiHandler, serve
 
@@ -36,6 +36,15 @@ def store(parent, name, data):
     return item
 
 
+def png(side):
+    """A square grey PNG of side pixels: the user's picture."""
+    def chunk(kind, data):
+        return struct.pack(">I", len(data)) + kind + data + struct.pack(">I", zlib.crc32(kind + data))
+    rows = b"".join(b"\0" + b"\x80" * side for _ in range(side))
+    return (b"\x89PNG\r\n\x1a\n" + chunk(b"IHDR", struct.pack(">IIBBBBB", side, side, 8, 0, 0, 0, 0))
+            + chunk(b"IDAT", zlib.compress(rows)) + chunk(b"IEND", b""))
+
+
 def upload_part(raw):
     boundary = raw.split(b"\r\n", 1)[0]
     head, data = raw.split(boundary)[1].split(b"\r\n\r\n", 1)
@@ -65,6 +74,14 @@ class Handler(ApiHandler):
         route = route.replace("/v5.0/me/skydrive", "/v5.0/" + ROOT)
         if route == "/v5.0/me":
             return self.send(200, {"id": "user1", "name": "Stub User"})
+        if route == "/v5.0/me/photos":
+            side = {"small": 16, "medium": 48, "large": 96}[self.params()["size"]]
+            return self.send(200, png(side), "image/png")
+        if route == "/v5.0/" + ROOT + "/search":
+            p = self.params()
+            found = [meta(i) for i in items.values() if i["parent_id"] and p["q"].lower() in i["name"].lower()]
+            start = int(p.get("offset", 0))
+            return self.send(200, {"data": found[start:start + int(p.get("limit", len(found)))]})
         if route == "/v5.0/" + ROOT + "/quota":
             used = sum(len(i.get("data", b"")) for i in items.values())
             return self.send(200, {"quota": 10000000, "available": 10000000 - used})

@@ -103,5 +103,18 @@ namespace QuariBex.Tests
             Assert.Contains("modified", error.Message);
             Assert.Equal("two", CloudText.Download(item));
         }
+
+        [Fact]
+        public void InformationAndSearch()
+        {
+            var folder = _box.RootFolders[0].Items.InsertDirectory("Reports");
+            folder.Upload();
+            var item = UploadText("report.txt", "12345");
+            UploadText("other.txt", "x");
+            Assert.Equal(5, _box.GetFileInformation(item.MetaData.ID).Size);
+            Assert.Equal("Reports", _box.GetFolderInformation(folder.MetaData.ID).Name);
+            Assert.Equal(new[] { "report.txt", "Reports" }, _box.Search("report").Select(x => x.Name).OrderBy(x => x).ToArray());
+            Assert.Equal(1, _box.Search("report", 1, 1).Count);
+        }
     }
 }

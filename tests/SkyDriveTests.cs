@@ -121,5 +121,17 @@ namespace QuariBex.Tests
             var error = Assert.Throws<CloudWebException>(() => _drive.GetList("folder.none"));
             Assert.Contains("could not be found", error.Message);
         }
+
+        [Fact]
+        public void SearchAndUserPicture()
+        {
+            Upload("report.txt", new byte[] { 1 });
+            Upload("other.txt", new byte[] { 2 });
+            Assert.Equal(new[] { "report.txt" }, _drive.Search("report").Select(x => x.Name).ToArray());
+            var picture = new MemoryStream();
+            _drive.GetUserPicture(picture, "me", SkyDrive.UserPhotoSize.Small);
+            using (var image = new System.Drawing.Bitmap(picture))
+                Assert.Equal(16, image.Width);
+        }
     }
 }
