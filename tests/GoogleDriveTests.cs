@@ -105,5 +105,60 @@ namespace QuariBex.Tests
             second.Authenticator.SetTokens("access_token=bogus&refresh_token=bogus");
             Assert.Equal(TokensValidation.InvalidTokensOrExpired, second.TestTokens());
         }
+
+        [Fact]
+        public void TouchTrashAndUntrash()
+        {
+            var item = UploadText("t.txt", "x");
+            item.SetFileTime(null, new DateTime(2020, 5, 6, 7, 8, 9, DateTimeKind.Utc));
+            _drive.Touch(item.MetaData.ID);
+            Assert.DoesNotContain("2020", _drive.GetMetaData(item.MetaData.ID).ModifiedDate);
+            _drive.Trash(item.MetaData.ID);
+            Assert.Empty(Names("root"));
+            _drive.Untrash(item.MetaData.ID);
+            Assert.Equal(new[] { "t.txt" }, Names("root"));
+        }
+
+        [Fact]
+        public void PermissionsOfAFile()
+        {
+            var item = UploadText("p.txt", "x");
+            string strID = item.MetaData.ID;
+            var bob = _drive.InsertPermission(strID, GoogleDrive.GoogleDriveRole.Reader, GoogleDrive.GoogleAccountType.User, "bob@example.com");
+            Assert.Equal(_drive.GetIDForEmail("bob@example.com").ID, bob.ID);
+            Assert.NotEqual(bob.ID, _drive.GetIDForEmail("ann@example.com").ID);
+            _drive.PatchPermission(strID, bob.ID, new GoogleDrive.UserPermission { Role = GoogleDrive.GoogleDriveRole.Writer });
+            Assert.Equal(GoogleDrive.GoogleDriveRole.Writer, _drive.GetPermission(strID, bob.ID).Role);
+            _drive.UpdatePermission(strID, bob.ID, new GoogleDrive.UserPermission { Role = GoogleDrive.GoogleDriveRole.Reader, PermissionType = GoogleDrive.GoogleAccountType.User, Value = "bob@example.com" });
+            Assert.Equal(GoogleDrive.GoogleDriveRole.Reader, _drive.ListPermission(strID).Single().Role);
+            _drive.DeletePermission(strID, bob.ID);
+            Assert.Empty(_drive.ListPermission(strID));
+            Assert.Throws<CloudWebException>(() => _drive.GetPermission(strID, bob.ID));
+        }
+
+        [Fact]
+        public void ChangesWatchCopyAndPatch()
+        {
+            var folder = _drive.RootFolders[0].Items.InsertDirectory("dir");
+            folder.Upload();
+            var item = UploadText("c.txt", "data");
+            var target = new GoogleDrive.MetaDataBase { Title = "copy.txt", FileParents = new GoogleDrive.FileParentCollection { new GoogleDrive.FileParent { ID = folder.MetaData.ID } } };
+            var copy = _drive.CopyFile(item.MetaData.ID, target, null);
+            var stream = new MemoryStream();
+            _drive.DownloadFile(copy.DownloadUrl, stream);
+            Assert.Equal("data", Encoding.UTF8.GetString(stream.ToArray()));
+            Assert.Equal(new[] { "copy.txt" }, Names(folder.MetaData.ID));
+            _drive.PatchFile(item.MetaData.ID, new GoogleDrive.MetaData { Title = "renamed.txt" });
+            Assert.Equal(new[] { "dir", "renamed.txt" }, Names("root"));
+            _drive.DeleteItem(copy.ID);
+            var changes = _drive.GetChangeList("");
+            Assert.Equal(new[] { folder.MetaData.ID, item.MetaData.ID, copy.ID, item.MetaData.ID, copy.ID }, changes.Select(x => x.FileID));
+            Assert.True(changes.Last().Deleted);
+            Assert.Equal(changes.Count, _drive.WatchChanges().Count);
+            Assert.Equal("renamed.txt", _drive.GetChangeID(changes[3].ID).File.Title);
+            var channel = _drive.Watch(item.MetaData.ID, "chan-1", "tok", "web_hook", "https://hook.example/notify", "3600");
+            Assert.Equal("chan-1", channel.Id);
+            Assert.Equal(item.MetaData.ID, channel.ResourceId);
+        }
     }
 }

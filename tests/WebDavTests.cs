@@ -109,5 +109,15 @@ namespace QuariBex.Tests
             var error = Assert.Throws<CloudWebException>(() => _webDav.GetList("/nowhere/"));
             Assert.Contains("404", error.Message);
         }
+
+        [Fact]
+        public void PropPatchSetsAPropertyThatPropFindReturns()
+        {
+            UploadText("p.txt", "x");
+            string strUrl = _webDav.Server + "/p.txt";
+            _webDav.PropPatch(strUrl, "<?xml version=\"1.0\"?><D:propertyupdate xmlns:D=\"DAV:\" xmlns:Z=\"urn:quaribex:test\"><D:set><D:prop><Z:color>red</Z:color></D:prop></D:set></D:propertyupdate>", new HttpRequestInfo { ContentType = "text/xml" });
+            string strFound = _webDav.PropFind(strUrl, "<?xml version=\"1.0\"?><D:propfind xmlns:D=\"DAV:\" xmlns:Z=\"urn:quaribex:test\"><D:prop><Z:color/></D:prop></D:propfind>", 0, new HttpRequestInfo { ContentType = "text/xml" });
+            Assert.Matches(">red</", strFound);
+        }
     }
 }
