@@ -954,7 +954,8 @@ namespace QuariBex.Base
                     {
                         strUrl += (strUrl.IndexOf('?') > -1 ? "&" : "?") + "nocache=" + Guid.NewGuid();
                     }
-                    // A handler that sets fHandled has answered the request itself, so it is not sent.
+                    // A handler that sets fHandled has answered the request itself (into the response
+                    // stream), so it is not sent and no CloudResponse is returned.
                     if (OnBeforeHttpRequest(new HttpRequestContext() { Method = strMethod, RequestInfo = httpRequestInfo, RequestStream = requestStream, ResponseStream = responseStream, Url = strUrl }))
                     {
                         return null;
