@@ -956,7 +956,8 @@ namespace QuariBex.Base
                     }
                     // A handler that sets fHandled has answered the request itself (into the response
                     // stream), so it is not sent and no CloudResponse is returned.
-                    if (OnBeforeHttpRequest(new HttpRequestContext() { Method = strMethod, RequestInfo = httpRequestInfo, RequestStream = requestStream, ResponseStream = responseStream, Url = strUrl }))
+                    HttpRequestContext httpRequestContext = new HttpRequestContext() { Method = strMethod, RequestInfo = httpRequestInfo, RequestStream = requestStream, ResponseStream = responseStream, Url = strUrl };
+                    if (OnBeforeHttpRequest(httpRequestContext))
                     {
                         return null;
                     }
@@ -1014,9 +1015,9 @@ namespace QuariBex.Base
                         Authenticator.RequestAuthentication(httpWebRequest);
                     }
 
-                    SendRequestStream(requestStream, httpWebRequest, new HttpRequestContext() {Method = strMethod, RequestInfo = httpRequestInfo, RequestStream = requestStream, Url = strUrl});
+                    SendRequestStream(requestStream, httpWebRequest, httpRequestContext);
                     WebResponse webResponse = httpWebRequest.GetResponse();
-                    GetResponseStream(webResponse, responseStream, new HttpRequestContext() { Method = strMethod, RequestInfo = httpRequestInfo, RequestStream = requestStream, Url = strUrl });
+                    GetResponseStream(webResponse, responseStream, httpRequestContext);
                     CloudResponse cloudResponse = new CloudResponse((HttpWebResponse)webResponse, responseStream);
                     return cloudResponse;
                 }
