@@ -18,14 +18,20 @@ namespace QuariBex.Stubs
         public bool Opening { get; private set; }
         public bool AsyncPanel { get { return true; } }
 
-        public void RequestForPanel(string strUrl, OAuthAuthenticator oAuth)
+        /// <summary>
+        /// The address that the page at strUrl redirects to.
+        /// </summary>
+        public static Uri Redirect(string strUrl)
         {
             var request = (HttpWebRequest)WebRequest.Create(strUrl);
             request.AllowAutoRedirect = false;
-            string strLocation;
             using (var response = request.GetResponse())
-                strLocation = response.Headers["Location"];
-            var location = new Uri(new Uri(strUrl), strLocation);
+                return new Uri(new Uri(strUrl), response.Headers["Location"]);
+        }
+
+        public void RequestForPanel(string strUrl, OAuthAuthenticator oAuth)
+        {
+            var location = Redirect(strUrl);
             NameValueCollection query = System.Web.HttpUtility.ParseQueryString(location.Query);
             if (location.Fragment.StartsWith("#code"))
                 query.Add("code", location.Fragment.Substring(6));

@@ -147,21 +147,14 @@ namespace QuariBex.Tests
         {
             var form = new Authentication.OAuthDefaultForm();
             var second = new Dropbox.Dropbox();
-            second.Authenticator.ClientID = "client-id";
-            second.Authenticator.ClientSecret = "client-secret";
-            second.Authenticator.OAuthPanel = new Authentication.OAuthWinformsPanel { ShowModal = false, Form = form, Browser = form.WebBrowser };
             // A modal form would block the test: it is closed at once, and the asserts then fail.
             form.Load += (sender, e) => { if (form.Modal) form.DialogResult = System.Windows.Forms.DialogResult.Cancel; };
-            second.Open();
+            StubServer.SignIn(second, new Authentication.OAuthWinformsPanel { ShowModal = false, Form = form, Browser = form.WebBrowser });
             Assert.True(form.Visible);
             Assert.False(form.Modal);
-            var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(second.Authenticator.AuthorizationUrl + "?redirect_uri=" + Uri.EscapeDataString(second.Authenticator.CallbackUrl));
-            request.AllowAutoRedirect = false;
-            string strCallback;
-            using (var response = request.GetResponse())
-                strCallback = response.Headers["Location"];
+            Uri callback = Stubs.RedirectPanel.Redirect(second.Authenticator.AuthorizationUrl + "?redirect_uri=" + Uri.EscapeDataString(second.Authenticator.CallbackUrl));
             typeof(System.Windows.Forms.WebBrowser).GetMethod("OnNavigated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(form.WebBrowser, new object[] { new System.Windows.Forms.WebBrowserNavigatedEventArgs(new Uri(strCallback)) });
+                .Invoke(form.WebBrowser, new object[] { new System.Windows.Forms.WebBrowserNavigatedEventArgs(callback) });
             Assert.True(second.Active);
         }
     }

@@ -40,13 +40,13 @@ namespace QuariBex.Tests
 
         /// <summary>
         /// Opens a provider with the client id and secret that the stand-ins accept, signing in
-        /// through the windowless RedirectPanel.
+        /// through the given panel, or else the windowless RedirectPanel.
         /// </summary>
-        public static void SignIn(CloudOAuthStorageBase drive)
+        public static void SignIn(CloudOAuthStorageBase drive, Authentication.IOAuthPanel panel = null)
         {
             drive.Authenticator.ClientID = "client-id";
             drive.Authenticator.ClientSecret = "client-secret";
-            drive.Authenticator.OAuthPanel = new RedirectPanel();
+            drive.Authenticator.OAuthPanel = panel ?? new RedirectPanel();
             drive.Open();
         }
 
