@@ -83,19 +83,17 @@ class Handler(ApiHandler):
             return self.send(201, meta(folder))
         if sub == "content" and method == "GET":
             return self.send(200, bytes(item.get("data", b"")), "application/octet-stream")
-        if sub in ("action.copy", None) and "parentReference" in raw.decode():
-            target = json.loads(raw)["parentReference"]["id"]
-            if target not in items or "folder" not in items[target]:
+        if sub == "action.createLink":
+            link = dict(json.loads(raw), webUrl="https://1drv.ms/" + fid + "/" + urllib.parse.quote(item["name"]))
+            return self.send(201, {"id": "link-" + str(next(ids)), "link": link})
+        if sub == "action.copy" or (sub is None and method == "PATCH"):
+            fields = json.loads(raw)
+            target = fields.get("parentReference", {}).get("id", item["parent"])
+            if "parentReference" in fields and "folder" not in items.get(target, {}):
                 return self.send(404, {"error": {"code": "itemNotFound", "message": "Target does not exist"}})
             if sub:
                 return self.send(202, meta(copy(item, target)))
             item["parent"] = target
-            return self.send(200, meta(item))
-        if sub == "action.createLink":
-            link = dict(json.loads(raw), webUrl="https://1drv.ms/" + fid + "/" + urllib.parse.quote(item["name"]))
-            return self.send(201, {"id": "link-" + str(next(ids)), "link": link})
-        if sub is None and method == "PATCH":
-            fields = json.loads(raw)
             item["name"] = fields.get("name") or item["name"]
             item["fileSystemInfo"].update({k: v for k, v in fields.get("fileSystemInfo", {}).items() if v})
             return self.send(200, meta(item))
