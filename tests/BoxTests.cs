@@ -55,6 +55,16 @@ namespace QuariBex.Tests
         }
 
         [Fact]
+        public void AnInsertedItemMarkedForUpdateIsStillCreatedOnPost()
+        {
+            var items = _box.RootFolders[0].Items;
+            var item = items.InsertFile("p.txt", new MemoryStream(Encoding.UTF8.GetBytes("new")));
+            items.UpdateItem(item);
+            item.Post();
+            Assert.Equal(new[] { "p.txt" }, Names("0"));
+        }
+
+        [Fact]
         public void FoldersRenameMoveCopy()
         {
             var folder = _box.RootFolders[0].Items.InsertDirectory("dir");

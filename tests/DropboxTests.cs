@@ -72,6 +72,35 @@ namespace QuariBex.Tests
         }
 
         [Fact]
+        public void FolderItemCreatesAndRemovesNamedSubfoldersAndKeepsItsDerivedPath()
+        {
+            var folder = _dropbox.RootFolders[0].Items.InsertDirectory("top");
+            folder.Upload();
+            folder.CreateFolder("sub");
+            Assert.Equal(new[] { "sub" }, Names("/top"));
+            folder.RemoveFolder("sub");
+            Assert.Empty(Names("/top"));
+            Assert.Equal(new[] { "top" }, Names("/"));
+            Assert.Throws<NotSupportedException>(() => folder.FullPath = "/elsewhere");
+            Assert.Throws<NotSupportedException>(() => folder.Folder = "/elsewhere");
+        }
+
+        [Fact]
+        public void SavingAfterTheCachedContentWasSentDownloadsItAgain()
+        {
+            string strDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(strDir);
+            var item = UploadText("k.txt", "one");
+            item.SaveToPath(strDir);
+            Assert.Equal("one", File.ReadAllText(Path.Combine(strDir, "k.txt")));
+            Assert.Equal("one", new StreamReader(item.Download(Path.Combine(strDir, "l.txt"))).ReadToEnd());
+            item.Update();
+            item.SaveToPath(strDir);
+            Assert.Equal("one", File.ReadAllText(Path.Combine(strDir, "k.txt")));
+            Directory.Delete(strDir, true);
+        }
+
+        [Fact]
         public void ShareAndStorageInfo()
         {
             var item = UploadText("e.txt", "12345");
@@ -152,10 +181,31 @@ namespace QuariBex.Tests
             StubServer.SignIn(second, new Authentication.OAuthWinformsPanel { ShowModal = false, Form = form, Browser = form.WebBrowser });
             Assert.True(form.Visible);
             Assert.False(form.Modal);
-            Uri callback = Stubs.RedirectPanel.Redirect(second.Authenticator.AuthorizationUrl + "?redirect_uri=" + Uri.EscapeDataString(second.Authenticator.CallbackUrl));
-            typeof(System.Windows.Forms.WebBrowser).GetMethod("OnNavigated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(form.WebBrowser, new object[] { new System.Windows.Forms.WebBrowserNavigatedEventArgs(callback) });
+            ReachCallback(form.WebBrowser, second);
             Assert.True(second.Active);
+        }
+
+        /// <summary>
+        /// Raises the browser's Navigated event with the callback address that the stand-in's
+        /// sign-in page redirects the drive to.
+        /// </summary>
+        private static void ReachCallback(System.Windows.Forms.WebBrowser browser, Dropbox.Dropbox drive)
+        {
+            Uri callback = Stubs.RedirectPanel.Redirect(drive.Authenticator.AuthorizationUrl + "?redirect_uri=" + Uri.EscapeDataString(drive.Authenticator.CallbackUrl));
+            typeof(System.Windows.Forms.WebBrowser).GetMethod("OnNavigated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(browser, new object[] { new System.Windows.Forms.WebBrowserNavigatedEventArgs(callback) });
+        }
+
+        [Fact]
+        public void APanelTemplateHandsEachCallbackOnlyToItsOwnRequest()
+        {
+            var template = new Authentication.OAuthWinformsPanel { Browser = new System.Windows.Forms.WebBrowser() };
+            foreach (var drive in new[] { new Dropbox.Dropbox(), new Dropbox.Dropbox() })
+            {
+                StubServer.SignIn(drive, template);
+                ReachCallback(template.Browser, drive);
+                Assert.True(drive.Active);
+            }
         }
     }
 }

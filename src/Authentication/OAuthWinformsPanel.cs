@@ -232,6 +232,10 @@ namespace QuariBex.Authentication
             oOAuthPanel.Browser.Navigate(strUrl);
 
             oOAuthPanel.ShowForm();
+
+            // A closed dialog is only hidden, so the default form made here is disposed.
+            if (ShowModal && Form == null)
+                oOAuthPanel.Form?.Dispose();
         }
 
         /// <summary>
@@ -263,7 +267,9 @@ namespace QuariBex.Authentication
                 NameValueCollection rawQuery = HttpValueCollection.ParseQueryString(strQuery);
 
                 // The form is closed before token exchange and login, so a modal dialog stops
-                // blocking before that work runs.
+                // blocking before that work runs. The copy lets go of the browser, so a later
+                // request's callback is not handled here again.
+                Browser =                   null;
                 CloseForm();
 
                 OAuthAuthenticator.ReadResultQuery(rawQuery);
@@ -280,6 +286,7 @@ namespace QuariBex.Authentication
                 NameValueCollection rawQuery = new NameValueCollection();
                 rawQuery.Add("code", strCode);
 
+                Browser =                   null;
                 CloseForm();
 
                 OAuthAuthenticator.ReadResultQuery(rawQuery);
@@ -288,8 +295,13 @@ namespace QuariBex.Authentication
             }
         }
 
+        /// <summary>
+        /// A copy whose form closes, the user's cancel included, lets go of the shared browser.
+        /// </summary>
         private void InternalFormClose(object sender, EventArgs e)
         {
+            if (!IsPrimaryPanel)
+                Browser =                   null;
         }
 
         /// <summary>

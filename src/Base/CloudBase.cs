@@ -386,7 +386,7 @@ namespace QuariBex.Base
 
         public virtual void Close()
         {
-            Authenticator.Logout();
+            Authenticator?.Logout();
             _active = false;
         }
 
@@ -688,7 +688,7 @@ namespace QuariBex.Base
             {
                 cloudStatus.ProtocolVersion = protocolInfo[1];
             }
-            if (protocolInfo.Length > 1)
+            if (statusLines.Length > 1)
             {
                 cloudStatus.StatusCode = (HttpStatusCode)Convert.ToInt16(statusLines[1]);
             }

@@ -88,13 +88,13 @@ namespace QuariBex.Base
         public virtual string Folder
         {
             get { return GetFullPath(true); }
-            set { Folder = value; }
+            set { throw new NotSupportedException("The folder follows from the item's parents."); }
         }
 
         public virtual string FullPath
         {
             get { return GetFullPath(false); }
-            set { FullPath = value; }
+            set { throw new NotSupportedException("The path follows from the item's parents and name."); }
         }
 
         public virtual string Name
@@ -255,8 +255,8 @@ namespace QuariBex.Base
 
         /// <summary>
         /// A passed stream is used first, then ContentStream, then the file at LocalFileName.
-        /// Whichever stream is used is disposed afterwards, ContentStream included. The folder
-        /// check runs only when a stream is passed.
+        /// Whichever stream is used is disposed afterwards, ContentStream included, which is then
+        /// cleared. The folder check runs only when a stream is passed.
         /// </summary>
         public virtual void Upload(Stream stream)
         {
@@ -296,6 +296,7 @@ namespace QuariBex.Base
                 }
                 finally
                 {
+                    if (LoadStream == ContentStream) ContentStream = null;
                     if (LoadStream != null) LoadStream.Dispose();
                     LoadStream = null;
                 }
@@ -315,7 +316,7 @@ namespace QuariBex.Base
 
         /// <summary>
         /// Follows the same stream precedence and disposal rules as Upload(Stream): a passed
-        /// stream, then ContentStream, then LocalFileName.
+        /// stream, then ContentStream (cleared once disposed), then LocalFileName.
         /// </summary>
         public virtual void Update(Stream stream)
         {
@@ -354,12 +355,17 @@ namespace QuariBex.Base
                 }
                 finally
                 {
+                    if (LoadStream == ContentStream) ContentStream = null;
                     if (LoadStream != null) LoadStream.Dispose();
                     LoadStream = null;
                 }
             }
         }
 
+        /// <summary>
+        /// Writes the content to the file and returns the in-memory copy held as ContentStream,
+        /// since the file stream is closed on return.
+        /// </summary>
         public virtual Stream Download(string strLocalPathName)
         {
             CheckIsNotFolder();
@@ -367,9 +373,10 @@ namespace QuariBex.Base
             using (FileStream fileStream = new FileStream(strLocalPathName, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
             {
                 Download(fileStream);
-
-                return fileStream;
             }
+
+            ContentStream.Position = 0;
+            return ContentStream;
         }
 
         /// <summary>
@@ -423,7 +430,7 @@ namespace QuariBex.Base
             {
                 throw new NotSupportedException("Item is a file and you cannot create a directory on it.");
             }
-            CloudStorage.CreateFolder(this);
+            CloudStorage.CreateFolder(((ICloudStorageItemCollection)ItemsObject).InsertDirectory(strFolderName));
         }
 
         public virtual void RemoveFolder(string strFolderName)
@@ -433,7 +440,9 @@ namespace QuariBex.Base
                 throw new NotSupportedException("Item is a file.");
             }
 
-            CloudStorage.RemoveFolder(this);
+            CloudStorageItem folderToRemove = ((ICloudStorageItemCollection)ItemsObject)[strFolderName];
+            folderToRemove.CheckIsFolder();
+            folderToRemove.Delete();
         }
 
         public virtual void Copy(string strTargetPath)

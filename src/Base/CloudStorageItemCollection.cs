@@ -308,9 +308,10 @@ namespace QuariBex.Base
         public virtual TItemType UpdateItem(TItemType itemToUpdate)
         {
 
-            // Overwrites any earlier state, so an item still marked InsertedInClient becomes
-            // UpdatedInClient. Membership in this collection is not checked.
-            itemToUpdate.ItemState = ItemState.UpdatedInClient;
+            // An item still marked InsertedInClient stays so, since it does not exist on the
+            // server yet. Membership in this collection is not checked.
+            if (itemToUpdate.ItemState != ItemState.InsertedInClient)
+                itemToUpdate.ItemState = ItemState.UpdatedInClient;
             return itemToUpdate;
         }
 
@@ -369,6 +370,7 @@ namespace QuariBex.Base
         {
             // Only the local path is stored; no file is opened here, so a missing file is not
             // noticed at this point. ItemType is left as GetNew set it.
+            CheckReadOnly(SupportedItemActions.AddFile);
             TItemType item = GetNew(strName);
             item.LocalFileName = strLocalPathName;
             item.ItemState = ItemState.InsertedInClient;

@@ -117,10 +117,8 @@ namespace QuariBex.Base
         /// </summary>
         public virtual void Dispose()
         {
-            // Component.Dispose() already calls Dispose(true), so an override of Dispose(bool)
-            // must tolerate running twice.
+            // Component.Dispose() calls Dispose(true) once.
             base.Dispose();
-            Dispose(true);
         }
 
         /// <summary>

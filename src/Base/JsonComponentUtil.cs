@@ -139,20 +139,20 @@ namespace QuariBex.Base
                 if (item.PropertyType.BaseType != null && item.PropertyType.BaseType.GetGenericArguments().Length != 0)
                 {
                     Type[] aTypeGenericArguments = item.PropertyType.BaseType.GetGenericArguments();
-                    // The key is the DataMember Name. A [DataMember] without a Name gives a null
-                    // key, and the dictionary throws.
-                    resultList[((DataMemberAttribute[])item.Attributes)[0].Name] = GetDataContractMembersLists(aTypeGenericArguments[0], nLevel, ref nCurrentLevel);
+                    // The key is the DataMember Name, or the property name for a [DataMember]
+                    // without one.
+                    resultList[((DataMemberAttribute[])item.Attributes)[0].Name ?? item.Name] = GetDataContractMembersLists(aTypeGenericArguments[0], nLevel, ref nCurrentLevel);
                 }
                 else if ((!item.PropertyType.IsPrimitive) && (item.PropertyType != typeof(string)))
                 {
                     // Anything that is not primitive and not string is recursed into, including
                     // decimal, DateTime and enums.
-                    resultList[((DataMemberAttribute[])item.Attributes)[0].Name] = GetDataContractMembersLists(item.PropertyType, nLevel, ref nCurrentLevel);
+                    resultList[((DataMemberAttribute[])item.Attributes)[0].Name ?? item.Name] = GetDataContractMembersLists(item.PropertyType, nLevel, ref nCurrentLevel);
                 }
                 else
                 {
                     // Leaves hold the short CLR type name, e.g. "Int32" or "String".
-                    resultList[((DataMemberAttribute[])item.Attributes)[0].Name] = item.PropertyType.Name;
+                    resultList[((DataMemberAttribute[])item.Attributes)[0].Name ?? item.Name] = item.PropertyType.Name;
                 }
             }
 

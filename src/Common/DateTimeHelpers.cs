@@ -156,8 +156,8 @@ namespace QuariBex.Common
                 else if (dateTime.Kind == DateTimeKind.Local)
                 {
                     strTimeZone = (utcOffset.TotalMinutes > 0 ? "+" : "-") +
-                                  IntToZeroStr(strValue: utcOffset.Hours.ToString(), nLength: 2) + strTimeSeparator +
-                                  IntToZeroStr(strValue: utcOffset.Minutes.ToString(), nLength: 2);
+                                  IntToZeroStr(strValue: Math.Abs(utcOffset.Hours).ToString(), nLength: 2) + strTimeSeparator +
+                                  IntToZeroStr(strValue: Math.Abs(utcOffset.Minutes).ToString(), nLength: 2);
                 }
             }
 

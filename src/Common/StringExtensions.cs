@@ -59,7 +59,14 @@ namespace QuariBex.Common
             MemoryStream        memoryStream    = new MemoryStream(cipherTextBytes);
             CryptoStream        cryptoStream    = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read);
             byte[]              plainTextBytes  = new byte[cipherTextBytes.Length];
-            int                 decryptedBytes  = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+            int                 decryptedBytes  = 0;
+            int                 nReadCount;
+
+            // One Read may return only part of the data, so it is repeated until the end.
+            while ((nReadCount = cryptoStream.Read(plainTextBytes, decryptedBytes, plainTextBytes.Length - decryptedBytes)) > 0)
+            {
+                decryptedBytes += nReadCount;
+            }
 
             memoryStream.Close();
             cryptoStream.Close();

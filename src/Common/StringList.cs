@@ -104,6 +104,12 @@ namespace QuariBex.Common
                             buffer.Append(QuoteChar);
                             foundCharBeforeDelimiter = true;
 
+                            // The second quote of the pair is used up here.
+                            if (++pos == inputStr.Length - 1)
+                            {
+                                outputStrings.Add(buffer.ToString());
+                            }
+
                             continue;
                         }
 
