@@ -1,6 +1,6 @@
 """Stand-in for the Box Content API 2.0 (and its OAuth 2 endpoints) as the BoxDrive class calls
 it: users/me, file and folder information, folder items, search by name, multipart upload and new version (with If-Match), content download,
-create/copy/update/delete of files and folders, and shared links. Items are kept in memory with
+create/copy/update/delete (recursive on request) of files and folders, and shared links. Items are kept in memory with
 "0" as the root folder. Not Box."""
 import copy, datetime, email, email.policy, itertools, json, os, sys
 sys.path.insert(0, os.path.dirname(os.path.abspath(__file__)))
@@ -120,22 +120,28 @@ class Handler(ApiHandler):
             if arg.get("shared_link"):
                 link = arg["shared_link"]
                 item["shared_link"] = {"url": "https://app.box.com/s/" + item["id"], "access": link.get("access"),
-                                       "unshared_at": link.get("unshared_at") or now(), "permissions": link.get("permissions")}
+                                       "unshared_at": link.get("unshared_at"), "permissions": link.get("permissions")}
             item["etag"] = str(int(item["etag"]) + 1)
             return self.send(200, self.meta(item))
         if method == "DELETE":
             item = self.item(route[0][:-1], route[1])
             if self.headers.get("If-Match") not in (None, item["etag"]):
                 return self.error(412, "precondition_failed", "The resource has been modified")
-            if any(i["parent"] == item["id"] for i in items.values()):
+            inside = self.descendants(item["id"])
+            if inside and self.params().get("recursive") != "true":
                 return self.error(400, "folder_not_empty", "Folder is not empty")
-            del items[item["id"]]
+            for gone in [item] + inside:
+                del items[gone["id"]]
             return self.send(204, b"")
         self.error(404, "not_found", "Unknown route")
 
+    def descendants(self, item_id):
+        kids = [i for i in items.values() if i["parent"] == item_id]
+        return kids + [d for k in kids for d in self.descendants(k["id"])]
+
     def copy(self, source, arg):
         parent = arg["parent"]
-        name = arg.get("name") or parent.get("name") or source["name"]
+        name = arg.get("name") or source["name"]
         fields = {k: copy.deepcopy(v) for k, v in source.items() if k in ("data", "description")}
         item = self.new(source["type"], name, parent["id"], **fields)
         for child in [i for i in items.values() if i["parent"] == source["id"]]:

@@ -1,7 +1,7 @@
 """Stand-in for the Drive v2 REST API (and its OAuth 2 endpoints) as the GoogleDrive class calls
 it: about, file listing by parent and trashed state, metadata get and PATCH (title, modifiedDate,
-parents), multipart upload (POST new, PUT new revision), download, folder creation, copy, touch,
-trash and untrash, delete (itself or through the parent's children), the permissions of each file
+parents), multipart and resumable upload (POST new, PUT new revision), download, folder creation, copy, touch,
+trash and untrash, delete (of the file itself, or of its link from a parent through the parent's children), the permissions of each file
 with the IDs it gives to addresses, the change list that each insert, update and delete adds to,
 and watch channels. Items are kept in memory with "root" as the top folder. Not Google Drive."""
 import itertools, json, os, re, sys, time, urllib.parse
@@ -11,7 +11,7 @@ from oauth_stub import ApiHandler, serve
 ids = itertools.count(100)
 FOLDER = "application/vnd.google-apps.folder"
 items = {"root": {"id": "root", "title": "", "mimeType": FOLDER, "parents": []}}
-changes, emails = [], {}
+changes, emails, sessions = [], {}, {}
 
 
 def now():
@@ -54,12 +54,31 @@ class Handler(ApiHandler):
     def missing(self, what="File"):
         self.send(404, {"error": {"code": "404", "message": what + " not found"}})
 
+    def store(self, fid, fields, data):
+        item = items[fid] if fid else {"id": "f" + str(next(ids)), "createdDate": now(),
+                                       "parents": [x["id"] for x in fields.get("parents", [])]}
+        item.update(title=fields["title"], mimeType="text/plain", data=data, modifiedDate=fields.get("modifiedDate") or now())
+        items[item["id"]] = item
+        return self.send(200, meta(changed(item)))
+
+    def resume(self, session, raw):
+        """One Content-Range chunk of a resumable session, which needs no bearer token: 308
+        with the Range held so far until all bytes are there, then the stored file."""
+        first, total = map(int, re.match(r"bytes (\d+)-\d+/(\d+)", self.headers["Content-Range"]).groups())
+        if first == len(session["data"]):
+            session["data"].extend(raw)
+        if len(session["data"]) < total:
+            return self.send(308, b"", headers={"Range": "bytes=0-" + str(len(session["data"]) - 1)})
+        return self.store(session["fid"], session["fields"], bytes(session["data"]))
+
     def dispatch(self, method):
         raw = self.body()
+        p = self.params()
+        if method == "PUT" and p.get("upload_id") in sessions:
+            return self.resume(sessions[p["upload_id"]], raw)
         if not self.authorized():
             return
         route = urllib.parse.urlparse(self.path).path
-        p = self.params()
         m = re.match(r"^/drive/v2/changes/?([^/]*)$", route)
         if m and method == "GET":
             if not m.group(1):
@@ -76,14 +95,15 @@ class Handler(ApiHandler):
         if what == "about":
             used = sum(len(i.get("data", b"")) for i in items.values())
             return self.send(200, {"name": "Stub User", "quotaBytesTotal": "1000000", "quotaBytesUsed": str(used)})
+        if upload and method != ("PUT" if fid else "POST"):
+            return self.send(404, {"error": {"code": "404", "message": "Unknown route"}})
+        if upload and p.get("uploadType") == "resumable":
+            sid = str(next(ids))
+            sessions[sid] = {"fid": fid, "fields": json.loads(raw), "data": bytearray()}
+            return self.send(200, b"", headers={"Location": "https://www.googleapis.com/upload/drive/v2/files?uploadType=resumable&upload_id=" + sid})
         if upload:
             body, data = self.parts(raw)
-            fields = json.loads(body)
-            item = items[fid] if fid else {"id": "f" + str(next(ids)), "createdDate": now(),
-                                           "parents": [x["id"] for x in fields.get("parents", [])]}
-            item.update(title=fields["title"], mimeType="text/plain", data=data, modifiedDate=fields.get("modifiedDate") or now())
-            items[item["id"]] = item
-            return self.send(200, meta(changed(item)))
+            return self.store(fid, json.loads(body), data)
         if method == "GET" and fid is None:
             q = p.get("q", "")
             parent = re.match(r"'([^']+)' in parents", q)
@@ -127,8 +147,12 @@ class Handler(ApiHandler):
             fields = json.loads(raw)
             ttl = int(fields.get("params", {}).get("ttl") or 3600)
             return self.send(200, dict(fields, kind="api#channel", resourceId=fid, expiration=str(int((time.time() + ttl) * 1000))))
-        if method == "DELETE" and (sub is None or (sub == "children" and sub_id in items)):
-            gone = items[sub_id or fid]
+        if method == "DELETE" and sub == "children" and fid in items.get(sub_id, {}).get("parents", []):
+            items[sub_id]["parents"].remove(fid)
+            changed(items[sub_id])
+            return self.send(204, b"")
+        if method == "DELETE" and sub is None:
+            gone = items[fid]
             if any(gone["id"] in i["parents"] for i in items.values()):
                 return self.send(409, {"error": {"code": "409", "message": "Folder not empty"}})
             del items[gone["id"]]

@@ -60,6 +60,8 @@ class Handler(ApiHandler):
             self.send(404, {"code": "404", "msg": "Not Found: " + str(e)})
 
     def route(self, method, route, p, raw):
+        if "//" in p.get("path", ""):
+            return self.send(400, {"code": "400", "msg": "Invalid path"})
         if method == "GET" and route == "/2.1/dir":
             folder = self.find(p.get("path"), p.get("pid"))
             members = [self.meta(i) for i in items.values() if i["parent"] == folder["id"]]

@@ -87,10 +87,31 @@ namespace QuariBex.Tests
         {
             var item = UploadText("e.txt", "12345");
             Assert.StartsWith("https://", item.GetShare().Link);
+            var share = _box.GetShare(item, ShareVisibility.Public, 60);
+            Assert.InRange(share.Expiry.Value, DateTime.UtcNow.AddMinutes(59), DateTime.UtcNow.AddMinutes(61));
+            Assert.Equal("company", _box.MoveFile(item.MetaData.ID, "e.txt", sharedlinkAccess: Box.SharedLinkAccess.Company).SharedLink.Access);
             StorageInfo info = _box.GetStorageInfo();
             Assert.Equal(5, info.Used);
             Assert.Equal(info.Total - 5, info.Remaining);
             Assert.Equal("42", info.UserID);
+            Assert.Equal(Box.UserEnterpriseRole.User, _box.GetAccountInfo().Role);
+        }
+
+        [Fact]
+        public void NonEmptyFolderIsDeletedOnlyWhenRecursive()
+        {
+            var folder = _box.RootFolders[0].Items.InsertDirectory("full");
+            folder.Upload();
+            folder.Items.InsertFile("x.txt", new MemoryStream(Encoding.UTF8.GetBytes("x"))).Upload();
+            Assert.Throws<CloudWebException>(() => _box.DeleteFolder(folder.MetaData.ID));
+            _box.DeleteFolder(folder.MetaData.ID, null, true);
+            Assert.Empty(Names("0"));
+        }
+
+        [Fact]
+        public void ConflictDetailsWithoutAnErrorsListGiveNoErrorInfo()
+        {
+            Assert.Equal("", JsonComponentUtil.LoadFromJson<Box.ErrorResponse>("{\"context_info\":{\"conflicts\":[]}}", _box).ErrorInfo);
         }
 
         [Fact]
@@ -125,6 +146,9 @@ namespace QuariBex.Tests
             Assert.Equal("Reports", _box.GetFolderInformation(folder.MetaData.ID).Name);
             Assert.Equal(new[] { "report.txt", "Reports" }, _box.Search("report").Select(x => x.Name).OrderBy(x => x).ToArray());
             Assert.Equal(1, _box.Search("report", 1, 1).Count);
+            var found = _box.Search("report");
+            ((IParent)found).Parent = _box.GetFolderInformation(folder.MetaData.ID);
+            Assert.Same(_box, ((Box.IBoxDriveComponent)found).Box);
         }
     }
 }

@@ -52,6 +52,19 @@ namespace QuariBex.Tests
             Assert.Equal("changed", CloudText.Download(item));
             item.Delete();
             Assert.Empty(Names("root"));
+            Assert.Equal(0, _drive.GetStorageInfo().Used);
+        }
+
+        [Fact]
+        public void LargeUpdateGoesThroughAResumableSession()
+        {
+            // One chunk: mono refuses the 308 reply that asks for the next one.
+            var item = UploadText("big.bin", "small");
+            var data = Enumerable.Range(0, 1024 * 1024).Select(x => (byte)x).ToArray();
+            item.Update(new MemoryStream(data));
+            var stream = new MemoryStream();
+            item.Download(stream);
+            Assert.Equal(data, stream.ToArray());
         }
 
         [Fact]

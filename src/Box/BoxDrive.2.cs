@@ -199,11 +199,10 @@ namespace QuariBex.Box
 			this.RequiredActiveState();
 
 			MetaData md = new MetaData();
-			// The new name goes on the parent object, so it is serialized inside the parent entry
-			// of the copy request.
+			// The new name goes on the copy itself, beside the target parent.
+			md.Name = strNewFileName;
 			md.ParentFolder = new MetaData {
-                                        ID = strTargetFolderID,
-                                        Name = strNewFileName
+                                        ID = strTargetFolderID
                                       };
 			string strResult = this.Post(
         BoxDrive.ApiBase + "/files/" + strSourceFileID + "/copy",
@@ -235,7 +234,9 @@ namespace QuariBex.Box
 			// copied even when null.
 			if ((sharedlinkAccess.HasValue) || (unsharedAt.HasValue) || (fShareCanDownload.HasValue) || (fShareCanDownload.HasValue) || (fShareCanPreview.HasValue))
 			{
-				md.SharedLink = new SharedLink();
+				md.SharedLink = new SharedLink { Permissions = new Permissions() };
+				if (sharedlinkAccess.HasValue)
+					md.SharedLink.Access = sharedlinkAccess.Value.ToString().ToLower();
           md.SharedLink.Permissions.CanDownload = fShareCanDownload;
           md.SharedLink.Permissions.CanPreview = fShareCanPreview;
 				if (unsharedAt.HasValue)
@@ -355,7 +356,7 @@ namespace QuariBex.Box
         requestInfo.Headers["If-Match"] = strMatchETag;
 
 			this.Delete(
-        BoxDrive.ApiBase + "/folders/" + strFolderID,
+        BoxDrive.ApiBase + "/folders/" + strFolderID + (fRecursive == true ? "?recursive=true" : ""),
         "",
         requestInfo);
       
@@ -397,6 +398,9 @@ namespace QuariBex.Box
           
 			data.SharedLink.Permissions.CanDownload = fCanDownload;
 			data.SharedLink.Permissions.CanPreview = fCanPreview;
+			// A positive duration makes the link expire that many minutes from now.
+			if (nShareDurationInMinutes > 0)
+				data.SharedLink.UnsharedAt = DateTimeHelpers.DateTimeToIso8601(DateTime.UtcNow.AddMinutes(nShareDurationInMinutes), "-", ":");
 			string strResult = this.Put(
 				BoxDrive.ApiBase + "/files/" + strFileID,
 				JsonComponentUtil.GetJsonFrom<ShareRequest>(data, true, false));

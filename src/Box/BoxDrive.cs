@@ -318,7 +318,7 @@ namespace QuariBex.Box
     }    
 
     /// <summary>
-    /// The duration argument is fixed at 3600 and nShareValidityInMinutes is not passed on.
+    /// The link expires after nShareValidityInMinutes; 0 gives a link with no expiry.
     /// </summary>
     public override ShareResult GetShare(BoxDriveItem itemToShare, ShareVisibility visibility = ShareVisibility.Public, int nShareValidityInMinutes = 0)
     {
@@ -330,7 +330,7 @@ namespace QuariBex.Box
         visibility,
         fCanDownload: true,
         fCanPreview: true,
-        nShareDurationInMinutes: 3600);
+        nShareDurationInMinutes: nShareValidityInMinutes);
 
       ShareResult result = new ShareResult();
       result.Link = mdInfo.SharedLink.Url;

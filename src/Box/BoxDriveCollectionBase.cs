@@ -46,7 +46,7 @@ namespace QuariBex.Box
                 // Every ancestor reached must implement IParent, or the cast below throws.
                 while (parent != null)
                 {
-                    if (parent is IBoxDriveComponent)
+                    if (parent is BoxDrive)
                         return (BoxDrive)parent;
                     parent = ((IParent)parent).Parent;
                 }

@@ -19,7 +19,7 @@ namespace QuariBex.Box
 
 		/// <summary>
 		/// Entries are joined with no separator between them, as "name,reason,message". Empty when
-		/// context_info is absent.
+		/// context_info or its errors list is absent.
 		/// </summary>
 		public string ErrorInfo
 		{
@@ -27,9 +27,8 @@ namespace QuariBex.Box
 			{
 				StringBuilder sb = new StringBuilder();
 
-				if (ErrorList != null)
+				if (ErrorList != null && ErrorList.Errors != null)
 				{
-					// Throws when context_info is present but has no errors list.
 					foreach (Error error in ErrorList.Errors)
 					{
 						sb.Append(error.Name + "," + error.Reason + "," + error.Message);

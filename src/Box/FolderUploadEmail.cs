@@ -35,7 +35,8 @@ namespace QuariBex.Box
 					return access;
 				}
 
-				Enum.TryParse(AccessString, true, out access);
+				if (!Enum.TryParse(AccessString, true, out access))
+					access = SharedLinkAccess.None;
 				return access;
 			}
 			set

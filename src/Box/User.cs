@@ -61,8 +61,10 @@ namespace QuariBex.Box
 		{
 			get
 			{
-				UserEnterpriseRole role = UserEnterpriseRole.User;
-				Enum.TryParse(RoleString, true, out role);
+				UserEnterpriseRole role;
+				// A failed parse sets role to the first member, so the default is given here.
+				if (!Enum.TryParse(RoleString, true, out role))
+					role = UserEnterpriseRole.User;
 				return role;
 			}
 			set

@@ -225,7 +225,7 @@ namespace QuariBex.GoogleDrive
 			if (null == itemToRemove)
 				throw new ArgumentNullException("itemToRemove");
 
-			DeleteItem(itemToRemove.MetaData.ID, itemToRemove.ParentID);
+			DeleteItem(itemToRemove.MetaData.ID);
 		}
 
 		public override void DeleteFile(GoogleDriveItem itemToDelete)
@@ -233,7 +233,7 @@ namespace QuariBex.GoogleDrive
 			if (null == itemToDelete)
 				throw new ArgumentNullException("itemToDelete");
 
-			DeleteItem(itemToDelete.MetaData.ID, itemToDelete.ParentID);
+			DeleteItem(itemToDelete.MetaData.ID);
 		}
 
 		public override void Rename(GoogleDriveItem itemToRename, string strNewName)
@@ -525,7 +525,7 @@ namespace QuariBex.GoogleDrive
 				if (String.IsNullOrEmpty(strFileID))
 					strResumableUploadUrl = Post(ApiUploadBase + "/files?" + hlrpRequestParameters.Text, postMetaData, cssResponseStream, hlhri).Headers["Location"];
 				else
-					strResumableUploadUrl = Post(ApiUploadBase + "/files/" + strFileID + "?" + hlrpRequestParameters.Text, postMetaData, cssResponseStream, hlhri).Headers["Location"];
+					strResumableUploadUrl = Put(ApiUploadBase + "/files/" + strFileID + "?" + hlrpRequestParameters.Text, postMetaData, cssResponseStream, hlhri).Headers["Location"];
 
 				long lStart = 0, lEnd = 0;
 				// The session request's headers (Authorization, X-Upload-*) are removed here. Each
@@ -677,6 +677,8 @@ namespace QuariBex.GoogleDrive
 			RequestParameters hlrpRequestParameters = new RequestParameters();
 			if (fConvert.HasValue)
 				hlrpRequestParameters["convert"] = fConvert.ToString().ToLower();
+			if (fOcr.HasValue)
+				hlrpRequestParameters["ocr"] = fOcr.ToString().ToLower();
 			
 			if (!String.IsNullOrWhiteSpace(strOcrLanguage))
 				hlrpRequestParameters["ocrLanguage"] = strOcrLanguage;
@@ -725,10 +727,11 @@ namespace QuariBex.GoogleDrive
 		}
 
 		/// <summary>
-		/// Deletes specified file or folder (forever)
+		/// Deletes specified file or folder (forever), or with a parent folder ID only removes it
+		/// from that folder
 		/// </summary>
 		/// <param name="strFileID">The ID of the file or folder</param>
-		/// <param name="strFolderID">(Optional)The ID of the parent folder</param>
+		/// <param name="strFolderID">(Optional)The ID of the parent folder to remove it from</param>
 		public bool DeleteItem(string strFileID, string strFolderID = "")
 		{
 			if (String.IsNullOrEmpty(strFileID))
@@ -810,6 +813,8 @@ namespace QuariBex.GoogleDrive
 			wrForRequest.Address = strAddress;
 			wrForRequest.Token = strToken;
 			wrForRequest.Id = strID;
+			if (!String.IsNullOrEmpty(strType))
+				wrForRequest.Type = strType;
 			// The time-to-live is passed as text in seconds.
 			wrForRequest.Params.Ttl = strTTL;
 

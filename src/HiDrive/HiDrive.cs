@@ -638,11 +638,11 @@ namespace QuariBex.HiDrive
             RequiredActiveState();
 
             RequestParameters rp = new RequestParameters();
-            // With a path parent, the full new path is built, for example "/" + "/" + "Docs" gives
-            // "//Docs" when the parent is the root "/".
+            // With a path parent, the full new path is built, for example "/Docs" when the parent
+            // is the root "/".
             if (strPathIDParent.StartsWith("/"))
             {
-                rp["path"] = strPathIDParent + "/" + strName;
+                rp["path"] = strPathIDParent.TrimEnd('/') + "/" + strName;
             }
             else
             {
