@@ -74,7 +74,7 @@ namespace QuariBex.Tests
             item.Rename("d.txt");
             Assert.Equal(new[] { "d.txt", "dir" }, Names("0"));
             item.Move(folder.MetaData.ID);
-            Assert.Equal(new[] { "c.txt", "d.txt" }, Names(folder.MetaData.ID));
+            Assert.Equal(new[] { "c.txt", "d.txt" }, StubServer.NamesAfterAFailedRead(_box, folder));
             Assert.Equal("data", CloudText.Download(folder.Items["c.txt"]));
             foreach (var child in folder.Items.ToArray())
                 child.Delete();

@@ -67,6 +67,7 @@ namespace QuariBex.Tests
             Assert.Equal(new[] { "d.txt", "dir" }, Names("/"));
             item.Move("/dir/d.txt");
             Assert.Equal(new[] { "c.txt", "d.txt" }, Names("/dir"));
+            Assert.Equal(new[] { "c.txt", "d.txt" }, StubServer.NamesAfterAFailedRead(_dropbox, folder));
             folder.Delete();
             Assert.Empty(Names("/"));
         }

@@ -160,7 +160,7 @@ namespace QuariBex.Tests
             var stream = new MemoryStream();
             _drive.DownloadFile(copy.DownloadUrl, stream);
             Assert.Equal("data", Encoding.UTF8.GetString(stream.ToArray()));
-            Assert.Equal(new[] { "copy.txt" }, Names(folder.MetaData.ID));
+            Assert.Equal(new[] { "copy.txt" }, StubServer.NamesAfterAFailedRead(_drive, folder));
             _drive.PatchFile(item.MetaData.ID, new GoogleDrive.MetaData { Title = "renamed.txt" });
             Assert.Equal(new[] { "dir", "renamed.txt" }, Names("root"));
             _drive.DeleteItem(copy.ID);

@@ -63,6 +63,9 @@ namespace QuariBex.Tests
             item.Rename("c.txt");
             folder.Rename("docs");
             Assert.Equal(new[] { "c.txt", "docs" }, Names("/"));
+            _hiDrive.UploadFile("/docs", "x.txt", new MemoryStream(new byte[] { 1 }));
+            Assert.Equal(new[] { "x.txt" }, StubServer.NamesAfterAFailedRead(_hiDrive, folder));
+            folder.Items["x.txt"].Delete();
             var time = new DateTime(2020, 5, 6, 7, 8, 9, DateTimeKind.Utc);
             item.SetFileTime(null, time);
             Assert.Equal(time, _hiDrive.GetList("/")["c.txt"].LastModifiedDateTime);

@@ -99,6 +99,7 @@ namespace QuariBex.Tests
             folder.Upload();
             var item = Upload("d.txt", Encoding.UTF8.GetBytes("12345"));
             item.Copy(folder.MetaData.ID);
+            Assert.Equal(new[] { "d.txt" }, StubServer.NamesAfterAFailedRead(_drive, folder));
             var copy = folder.Items["d.txt"];
             Assert.NotEqual(item.MetaData.ID, copy.MetaData.ID);
             Assert.Equal("12345", CloudText.Download(copy));

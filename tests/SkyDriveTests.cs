@@ -77,7 +77,7 @@ namespace QuariBex.Tests
             Assert.Equal(new[] { "c.txt" }, Names(folder.MetaData.ID));
             item.Move(folder.MetaData.ID);
             Assert.Equal(new[] { "dir" }, Names(Root));
-            Assert.Equal(2, Names(folder.MetaData.ID).Length);
+            Assert.Equal(new[] { "c.txt", "c.txt" }, StubServer.NamesAfterAFailedRead(_drive, folder));
             folder.Delete();
             Assert.Empty(Names(Root));
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using QuariBex.Base;
 using QuariBex.Stubs;
@@ -58,6 +59,24 @@ namespace QuariBex.Tests
         {
             var header = drive.GetType().GetProperty("HeaderParam", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             ((Authentication.OAuthInitParam)header.GetValue(drive)).Value = "Bearer expired";
+        }
+
+        /// <summary>
+        /// Reads a folder's children once through a request that fails as a dropped connection
+        /// does, then again, and gives the names that the second read finds.
+        /// </summary>
+        public static string[] NamesAfterAFailedRead(CloudBase drive, ICloudStorageItem folder)
+        {
+            bool fFailed = false;
+            drive.BeforeHttpRequest += (object sender, HttpRequestContext context, ref bool fHandled) =>
+            {
+                if (fFailed)
+                    return;
+                fFailed = true;
+                throw new WebException("The connection was dropped.");
+            };
+            Xunit.Assert.Throws<WebException>(() => folder.Items);
+            return folder.Items.Cast<ICloudStorageItem>().Select(x => x.Name).OrderBy(x => x).ToArray();
         }
 
         public void Dispose()

@@ -89,6 +89,8 @@ namespace QuariBex.Tests
             var folder = _webDav.RootFolders[0].Items.InsertDirectory("dir");
             folder.Upload();
             Assert.Equal(new[] { "dir" }, Names("/"));
+            _webDav.UploadFile(folder.FullPath, "x.txt", new MemoryStream(new byte[] { 1 }));
+            Assert.Equal(new[] { "x.txt" }, StubServer.NamesAfterAFailedRead(_webDav, folder));
             folder.Delete();
             Assert.Empty(Names("/"));
         }

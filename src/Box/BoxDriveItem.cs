@@ -70,11 +70,10 @@ namespace QuariBex.Box
 
 				if (base.Items == null)
 				{
-					// The empty collection is assigned before the fetch, so a second read never
-					// fetches again, even if GetList throws.
-					base.Items = new BoxDriveItemCollection();
-
+					// The collection is assigned after the fetch, so a read after a failed GetList
+					// fetches again.
 					CloudStorageItemCollection<BoxDriveItem> items = ((BoxDrive)CloudBase).GetList(MetaData.ID);
+					base.Items = new BoxDriveItemCollection();
 					base.Items.AddRange((IEnumerable<BoxDriveItem>)items);
 					base.Items.Parent = this;
 				}

@@ -34,11 +34,12 @@ namespace QuariBex.Dropbox
                 if (ItemType != ItemType.Folder)
                     throw new NotSupportedException("Cannot browse items in a file, item must be a folder.");
 
-                // Children are fetched once; a null collection means not yet loaded.
+                // Children are fetched once; a null collection means not yet loaded, and stays so
+                // when the fetch fails.
                 if (base.Items == null)
                 {
-                    base.Items = new DropboxItemCollection();
                     var savedItems = ((Dropbox)CloudBase).GetList(FullPath);
+                    base.Items = new DropboxItemCollection();
                     base.Items.AddRange(savedItems);
 
                     base.Items.Parent = this;

@@ -70,11 +70,10 @@ namespace QuariBex.GoogleDrive
 
 				if (base.Items == null)
 				{
-					// The empty collection is assigned before the fetch, so a second read never
-					// fetches again, even if GetList throws.
-					base.Items = new GoogleDriveItemCollection();
-
+					// The collection is assigned after the fetch, so a read after a failed GetList
+					// fetches again.
 					CloudStorageItemCollection<GoogleDriveItem> items = ((GoogleDrive)CloudBase).GetList(MetaData.ID);
+					base.Items = new GoogleDriveItemCollection();
 					base.Items.AddRange((IEnumerable<GoogleDriveItem>)items);
 					base.Items.Parent = this;
 				}

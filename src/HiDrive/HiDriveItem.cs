@@ -52,12 +52,12 @@ namespace QuariBex.HiDrive
                 // Only read the items from the server once.
                 if (base.Items == null)
                 {
-                    // The empty collection is stored before the listing is fetched. If GetList
-                    // throws, later reads find a non-null list, return it empty and do not retry.
-                    base.Items = new HiDriveItemCollection();
+                    // The collection is stored after the listing is fetched. If GetList throws,
+                    // it stays unset and a later read tries again.
 
                     // Read file and folder items from HiDrive.
                     CloudStorageItemCollection<HiDriveItem> items = ((HiDrive)this.CloudBase).GetList(this.MetaData.ID);
+                    base.Items = new HiDriveItemCollection();
 
                     base.Items.AddRange(items);
                     // The parent is set so that ParentID of each child resolves to this item.

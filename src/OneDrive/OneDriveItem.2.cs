@@ -41,8 +41,8 @@ namespace QuariBex.OneDrive
                 // Folder contents are fetched lazily on first access and cached afterwards.
                 if (((CloudOAuthStorageItem<OneDriveItem>)this).Items == null)
                 {
-                    ((CloudOAuthStorageItem<OneDriveItem>)this).Items = new OneDriveItemCollection();
                     var tmpItems = ((OneDrive)CloudBase).GetList(this.MetaData.ID);
+                    ((CloudOAuthStorageItem<OneDriveItem>)this).Items = new OneDriveItemCollection();
                     ((CloudOAuthStorageItem<OneDriveItem>)this).Items.AddRange(tmpItems);
                     ((CloudOAuthStorageItem<OneDriveItem>)this).Items.Parent = this;
                 }

@@ -74,8 +74,8 @@ namespace QuariBex.OneDrive
                 // later reads make no request.
                 if (base.Items == null)
                 {
-                    base.Items = new OneDriveItemCollection();
                     CloudStorageItemCollection<OneDriveItem> colItems = ((OneDrive)CloudBase).GetList(MetaData.ID);
+                    base.Items = new OneDriveItemCollection();
                     base.Items.AddRange(colItems);
                     base.Items.Parent = this;
                 }

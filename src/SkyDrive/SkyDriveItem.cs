@@ -56,11 +56,11 @@ namespace QuariBex.SkyDrive
 
 				if (base.Items == null)
 				{
-					base.Items = new SkyDriveItemCollection();
-					// Fills the cache on first access only. Because base.Items is set before
-					// GetList runs, a failing GetList leaves an empty collection that later reads
-					// will not reload.
+					// Fills the cache on first access only. Because base.Items is set after
+					// GetList runs, a failing GetList leaves it unset and a later read fetches
+					// again.
 					CloudStorageItemCollection<SkyDriveItem> items = ((SkyDrive)CloudBase).GetList(this.MetaData.ID);
+					base.Items = new SkyDriveItemCollection();
 					base.Items.AddRange(items);
 					base.Items.Parent = this;
 				}

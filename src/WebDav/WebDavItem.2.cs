@@ -34,8 +34,8 @@ namespace QuariBex.WebDav
                 // base.Items is cleared.
                 if (base.Items == null)
                 {
-                    base.Items = new WebDavItemCollection();
                     CloudStorageItemCollection<WebDavItem> itemCollection = ((WebDav)CloudBase).GetList(FullPath);
+                    base.Items = new WebDavItemCollection();
                     base.Items.AddRange(itemCollection);
                     base.Items.Parent = this;
                 }

@@ -44,13 +44,13 @@ namespace QuariBex.WebDav
                 // the server.
                 if (null == base.Items)
                 {
-                    //  Get the list of file and folder items from the parent WebDAV account.
-                    base.Items = new WebDavItemCollection();
-
                     // CloudBase is cast to WebDav, so the item must belong to a WebDav account.
                     // The listing comes back in a separate collection whose items are copied
-                    // across.
+                    // across; a failed listing leaves base.Items unset, to be fetched again.
                     CloudStorageItemCollection<WebDavItem> list = ((QuariBex.WebDav.WebDav)CloudBase).GetList(FullPath);
+
+                    //  Get the list of file and folder items from the parent WebDAV account.
+                    base.Items = new WebDavItemCollection();
 
                     // Setting the collection's Parent to this item afterwards makes each child's
                     // Folder return this item's FullPath.
