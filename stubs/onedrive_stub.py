@@ -1,6 +1,6 @@
 """Stand-in for the OneDrive v1.0 REST API (and its Live sign-in endpoints) as the OneDrive class
 calls it: drive quota, children listing (paged by @odata.nextLink), simple PUT upload by parent and
-name, upload sessions with Content-Range chunks, download, folder creation, PATCH of name,
+name, upload sessions with Content-Range chunks, download (by ID, or by path under root:), folder creation, PATCH of name,
 fileSystemInfo and parentReference (move), action.copy, action.createLink and delete. Items are kept in memory with "root" as the top folder. Not OneDrive."""
 import itertools, json, os, re, sys, time, urllib.parse
 sys.path.insert(0, os.path.dirname(os.path.abspath(__file__)))
@@ -57,6 +57,14 @@ class Handler(ApiHandler):
         if route == "/v1.0/drive":
             used = sum(len(i.get("data", b"")) for i in items.values())
             return self.send(200, {"id": "stub", "quota": {"total": 10000000, "used": used, "remaining": 10000000 - used}})
+        m = re.match(r"^/v1\.0/drive/root:/(.+):/content$", route)
+        if m and method == "GET":
+            item = items["root"]
+            for name in m.group(1).split("/"):
+                item = next((i for i in items.values() if i["parent"] == item["id"] and i["name"] == name), {"id": None})
+            if "data" not in item:
+                return self.send(404, {"error": {"code": "itemNotFound", "message": "Item does not exist"}})
+            return self.send(200, bytes(item["data"]), "application/octet-stream")
         m = re.match(r"^/v1\.0/drive/items/([^/:]+)(?::/(.+):/upload\.createSession|/(children|content|action\.copy|action\.createLink))?(?:/(.+)/content)?$", route)
         if not m or m.group(1) not in items:
             return self.send(404, {"error": {"code": "itemNotFound", "message": "Item does not exist"}})

@@ -45,8 +45,8 @@ def png(side):
             + chunk(b"IDAT", zlib.compress(rows)) + chunk(b"IEND", b""))
 
 
-def upload_part(raw):
-    boundary = raw.split(b"\r\n", 1)[0]
+def upload_part(raw, content_type):
+    boundary = b"--" + content_type.split("boundary=")[1].encode()
     head, data = raw.split(boundary)[1].split(b"\r\n\r\n", 1)
     return re.search(rb'filename="([^"]*)"', head).group(1).decode(), data[:-2]
 
@@ -73,7 +73,8 @@ class Handler(ApiHandler):
                                    "nextExpectedRanges": ["0-"]})
         route = route.replace("/v5.0/me/skydrive", "/v5.0/" + ROOT)
         if route == "/v5.0/me":
-            return self.send(200, {"id": "user1", "name": "Stub User"})
+            return self.send(200, {"id": "user1", "name": "Stub User", "emails": {"preferred": "stub@example.com", "account": "stub@example.com"},
+                                   "addresses": {"personal": {"city": "Springfield"}}})
         if route == "/v5.0/me/photos":
             side = {"small": 16, "medium": 48, "large": 96}[self.params()["size"]]
             return self.send(200, png(side), "image/png")
@@ -93,7 +94,7 @@ class Handler(ApiHandler):
         if sub == "files" and method == "GET":
             return self.send(200, {"data": [meta(i) for i in items.values() if i["parent_id"] == iid]})
         if sub == "files" and method in ("POST", "PUT"):
-            name, data = upload_part(raw)
+            name, data = upload_part(raw, self.headers["Content-Type"])
             stored = store(iid, name, data)
             return self.send(201, {"id": stored["id"], "source": API + "/" + stored["id"] + "/content"})
         if sub == "content" and method == "GET":

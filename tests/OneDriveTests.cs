@@ -34,6 +34,27 @@ namespace QuariBex.Tests
             return _drive.GetList(strFolderID).Select(x => x.Name).OrderBy(x => x).ToArray();
         }
 
+        private class PathOneDrive : OneDrive.OneDrive
+        {
+            public void DownloadPath(string strPath, Stream stream)
+            {
+                DownloadFile(strPath, stream);
+            }
+        }
+
+        [Fact]
+        public void DownloadByPathKeepsFoldersAndSpaces()
+        {
+            var folder = _drive.RootFolders[0].Items.InsertDirectory("my dir");
+            folder.Upload();
+            folder.Items.InsertFile("a b.txt", new MemoryStream(Encoding.UTF8.GetBytes("found"))).Upload();
+            var drive = new PathOneDrive();
+            StubServer.SignIn(drive);
+            var stream = new MemoryStream();
+            drive.DownloadPath("/my dir/a b.txt", stream);
+            Assert.Equal("found", Encoding.UTF8.GetString(stream.ToArray()));
+        }
+
         [Fact]
         public void OpenSignsInAndCloseEnds()
         {

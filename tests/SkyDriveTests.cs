@@ -98,6 +98,18 @@ namespace QuariBex.Tests
         }
 
         [Fact]
+        public void AccountInfoReadsEmailsAndAddressesAndPermissionsAreSingleFlags()
+        {
+            var user = _drive.GetAccountInfo();
+            Assert.Equal("stub@example.com", user.Emails.Latitude);
+            Assert.Equal("stub@example.com", user.Emails.Account);
+            Assert.Equal("Springfield", user.Addresses.Personal.Citu);
+            var granted = JsonComponentUtil.LoadFromJson<SkyDrive.PermissionObject>("{\"wl.skydrive_update\":1}").Permission;
+            Assert.Equal(SkyDrive.Permission.OneDriveUpdate, granted);
+            Assert.False(granted.HasFlag(SkyDrive.Permission.OneDrive));
+        }
+
+        [Fact]
         public void ShareGivesTheReadLinkAndFileTimeIsRefused()
         {
             var item = Upload("d.txt", Encoding.UTF8.GetBytes("12345"));

@@ -71,8 +71,8 @@ namespace QuariBex.Tests
         [Fact]
         public void UploadListDownloadUpdateRenameDelete()
         {
-            var item = UploadText("a.txt", "hello");
-            Assert.Equal(new[] { "a.txt" }, Names("/"));
+            var item = UploadText("a #1.txt", "hello");
+            Assert.Equal(new[] { "a #1.txt" }, Names("/"));
             item.Update(new MemoryStream(Encoding.UTF8.GetBytes("changed")));
             var stream = new MemoryStream();
             item.Download(stream);

@@ -254,9 +254,9 @@ namespace QuariBex.OneDrive
 
             string strUrl = "";
             // A value starting with "/" is treated as a path relative to the drive root and
-            // URL-encoded; anything else is treated as an item ID.
+            // URL-encoded with its slashes kept; anything else is treated as an item ID.
             if (strFileID.StartsWith("/"))
-                strUrl = OneDrive.ApiBase + @"/drive/root:" + WebUtility.UrlEncode(strFileID) + @":/content";
+                strUrl = OneDrive.ApiBase + @"/drive/root:" + CloudBase.UrlEncode3986(strFileID).Replace("%2F", "/") + @":/content";
             else
                 strUrl = OneDrive.ApiBase + @"/drive/items/" + strFileID + @"/content";
 

@@ -379,9 +379,10 @@ namespace QuariBex.OneDrive
 
             string downloadUrl = "";
             // A value starting with "/" is a path under the drive root and is URL-encoded into the
-            // root path form; any other value is used as an item ID.
+            // root path form, each name on its own with the slashes kept; any other value is used
+            // as an item ID.
             if (strFileID.StartsWith("/"))
-                downloadUrl = ApiBase + "/drive/root:" + WebUtility.UrlEncode(strFileID) + ":/content";
+                downloadUrl = ApiBase + "/drive/root:" + CloudBase.UrlEncode3986(strFileID).Replace("%2F", "/") + ":/content";
             else
                 downloadUrl = ApiBase + "/drive/items/" + strFileID + "/content";
 

@@ -16,11 +16,7 @@ namespace QuariBex.SkyDrive
         [DataMember(Name = "street_2")]
         public string Street2 { get; set; }
 
-        /// <summary>
-        /// The key "city " contains a trailing space, so it matches only a JSON key spelled the
-        /// same way.
-        /// </summary>
-        [DataMember(Name = "city ")]
+        [DataMember(Name = "city")]
         public string Citu { get; set; }
 
         [DataMember(Name = "state")]

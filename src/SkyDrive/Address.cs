@@ -28,7 +28,7 @@ namespace QuariBex.SkyDrive
         /// </summary>
         [DataMember(Name = "street_2")]
         public String Street2 { get; set; }
-        [DataMember(Name = "city ")]
+        [DataMember(Name = "city")]
         public String Citu { get; set; }
         [DataMember(Name = "state")]
         public String State { get; set; }

@@ -7,11 +7,7 @@ namespace QuariBex.SkyDrive
     [DataContract]
     public sealed class Addresses : SkyDriveResource
     {
-        /// <summary>
-        /// "Personal" is capitalised, and the data contract serializer matches names
-        /// case-sensitively.
-        /// </summary>
-        [DataMember(Name = "Personal")]
+        [DataMember(Name = "personal")]
         public Address Personal { get; set; }
 
         [DataMember(Name = "business")]

@@ -17,7 +17,7 @@ namespace QuariBex.SkyDrive
         /// <summary>
         /// Gets or sets a <see cref="Address"/> value containing personal address information.
         /// </summary>
-        [DataMember(Name = "Personal")]
+        [DataMember(Name = "personal")]
         public Address Personal { get; set; }
         /// <summary>
         /// Gets or sets a <see cref="Address"/> value containing business address information.

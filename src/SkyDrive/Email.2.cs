@@ -2,12 +2,10 @@ using System.Runtime.Serialization;
 
 namespace QuariBex.SkyDrive
 {
+    [DataContract]
     public class Email
     {
-        /// <summary>
-        /// The key "preferred " contains a trailing space. The class has no DataContract attribute.
-        /// </summary>
-        [DataMember(Name = "preferred ")]
+        [DataMember(Name = "preferred")]
         public string Latitude { get; set; }
 
         [DataMember(Name = "account")]

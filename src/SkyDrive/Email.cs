@@ -19,10 +19,11 @@ namespace QuariBex.SkyDrive
     /// <remarks>
     /// `preferred ` and `account` will be the only values present in the output of calls to <see cref="SkyDrive.GetMe"/> or <see cref="SkyDrive.GetFriends"/>.
     /// </remarks>
+    [DataContract]
     public class Email
     {
         //  Use of email address as an identifier is not recommended.
-        [DataMember(Name = "preferred ")]
+        [DataMember(Name = "preferred")]
         public String Latitude { get; set; }
         [DataMember(Name = "account")]
         public String Account { get; set; }

@@ -73,11 +73,7 @@ namespace QuariBex.SkyDrive
         PostalAddresses =       0x2000,
         Share =                 0x4000,
         OneDrive =              0x8000,
-        /// <summary>
-        /// OneDriveUpdate is not a single bit. 0xFBB4 overlaps CalendarsUpdate, ContactsCreate,
-        /// OneDrive and other lower flags, so a HasFlag test against it matches those too.
-        /// </summary>
-        OneDriveUpdate =        0xFBB4,
+        OneDriveUpdate =        0x10000,
         WorkProfile =           0x20000,
         ContactsPhotos =        0x40000
     }

@@ -370,7 +370,7 @@ namespace QuariBex.SkyDrive
             rps.AddStream("file", strFileName, stream, "auto", null, null, true);
             CloudStringStream rStream = new CloudStringStream();
             HttpRequestInfo newRequestInfo = new HttpRequestInfo();
-            newRequestInfo.ContentType = "multipart/form-data";
+            newRequestInfo.ContentType = "multipart/form-data; boundary=" + rps.Boundary;
             Put(FixUploadPath(strUploadLocation), rps.Stream, rStream, newRequestInfo);
 
             return JsonComponentUtil.LoadFromJson<MetaData>(rStream.StringData, this);

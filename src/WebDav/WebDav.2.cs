@@ -274,12 +274,12 @@ namespace QuariBex.WebDav
             sbPayload.Append("  <D:set>");
             sbPayload.Append("    <D:prop>");
             sbPayload.Append("      <D:creationdate>");
-            // The payload reads dateTimeLastModified for both properties, so it must have a value
-            // or the call throws InvalidOperationException.
-            sbPayload.Append(DateTimeHelpers.DateTimeToIso8601(dateTimeLastModified.Value));
+            // Each time falls back on the other, so one of them must have a value or the call
+            // throws InvalidOperationException.
+            sbPayload.Append(DateTimeHelpers.DateTimeToIso8601((dateTimeCreated ?? dateTimeLastModified).Value));
             sbPayload.Append("      </D:creationdate>");
             sbPayload.Append("      <D:getlastmodified>");
-            sbPayload.Append(DateTimeHelpers.DateTimeToStandard(dateTimeLastModified.Value));
+            sbPayload.Append(DateTimeHelpers.DateTimeToStandard((dateTimeLastModified ?? dateTimeCreated).Value));
             sbPayload.Append("      </D:getlastmodified>");
             sbPayload.Append("    </D:prop>");
             sbPayload.Append("  </D:set>");

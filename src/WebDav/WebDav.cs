@@ -495,7 +495,7 @@ namespace QuariBex.WebDav
             // segment changes.
             httpRequestInfo.Headers.Add("Destination", GetServerUrl(strPath) + CloudBase.UrlEncode3986(strNewName));
 
-            Move(GetServerUrl(strPath) + strOldName, "", httpRequestInfo);
+            Move(GetServerUrl(strPath) + CloudBase.UrlEncode3986(strOldName), "", httpRequestInfo);
         }
 
         //  PROPPATCH
@@ -516,12 +516,12 @@ namespace QuariBex.WebDav
             strBuild.Append("  <D:set>");
             strBuild.Append("    <D:prop>");
             strBuild.Append("      <D:creationdate>");
-            // dateTimeLastModified must hold a value: reading .Value on an empty Nullable throws
+            // Each time falls back on the other; with neither, reading .Value throws
             // InvalidOperationException before any request is sent.
-            strBuild.Append(DateTimeHelpers.DateTimeToIso8601(dateTimeLastModified.Value));
+            strBuild.Append(DateTimeHelpers.DateTimeToIso8601((dateTimeCreated ?? dateTimeLastModified).Value));
             strBuild.Append("      </D:creationdate>");
             strBuild.Append("      <D:getlastmodified>");
-            strBuild.Append(DateTimeHelpers.DateTimeToStandard(dateTimeLastModified.Value));
+            strBuild.Append(DateTimeHelpers.DateTimeToStandard((dateTimeLastModified ?? dateTimeCreated).Value));
             strBuild.Append("      </D:getlastmodified>");
             strBuild.Append("    </D:prop>");
             strBuild.Append("  </D:set>");
