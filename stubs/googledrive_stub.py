@@ -64,12 +64,9 @@ class Handler(ApiHandler):
     def resume(self, session, raw):
         """One Content-Range chunk of a resumable session, which needs no bearer token: 308
         with the Range held so far until all bytes are there, then the stored file."""
-        first, total = map(int, re.match(r"bytes (\d+)-\d+/(\d+)", self.headers["Content-Range"]).groups())
-        if first == len(session["data"]):
-            session["data"].extend(raw)
-        if len(session["data"]) < total:
-            return self.send(308, b"", headers={"Range": "bytes=0-" + str(len(session["data"]) - 1)})
-        return self.store(session["fid"], session["fields"], bytes(session["data"]))
+        data = session["data"]
+        if self.take_chunk(data, raw, lambda: self.send(308, b"", headers={"Range": "bytes=0-" + str(len(data) - 1)})):
+            self.store(session["fid"], session["fields"], bytes(data))
 
     def dispatch(self, method):
         raw = self.body()

@@ -104,17 +104,17 @@ class ApiHandler(OAuthHandler):
     def do_MOVE(self):
         self.dispatch("MOVE")
 
-    def take_chunk(self, data, raw):
+    def take_chunk(self, data, raw, more=None):
         """Adds one Content-Range chunk to the bytes of an upload session. True once all of them
-        are there; otherwise it answers 202 with the next expected range, or 416 for a chunk out
-        of order."""
+        are there; otherwise it answers with more(), by default 202 with the next expected range,
+        or 416 for a chunk out of order."""
         first, last, total = map(int, re.match(r"bytes (\d+)-(\d+)/(\d+)", self.headers["Content-Range"]).groups())
         if first != len(data):
             self.send(416, {"error": {"code": "invalidRange", "message": "Expected " + str(len(data))}})
             return False
         data.extend(raw)
         if len(data) < total:
-            self.send(202, {"nextExpectedRanges": [str(len(data)) + "-"]})
+            (more or (lambda: self.send(202, {"nextExpectedRanges": [str(len(data)) + "-"]})))()
             return False
         return True
 
