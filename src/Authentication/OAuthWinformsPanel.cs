@@ -49,7 +49,7 @@ namespace QuariBex.Authentication
             :base(parent, oAuth)
 		{
             Browser =                       parent.Browser;
-            // Non-primary, so InternalNavigating on this copy acts on callback URLs.
+            // Non-primary, so InternalNavigated on this copy acts on callback URLs.
             IsPrimaryPanel =                false;
             Top =                           parent.Top;
             Left =                          parent.Left;
@@ -136,10 +136,10 @@ namespace QuariBex.Authentication
             set
             {
                 if(_browser != null)
-                    _browser.Navigated -=   InternalNavigating;
+                    _browser.Navigated -=   InternalNavigated;
                 
                 if(value != null)
-                    value.Navigated +=      InternalNavigating;
+                    value.Navigated +=      InternalNavigated;
 
                 _browser =                  value;
             }
@@ -243,7 +243,7 @@ namespace QuariBex.Authentication
         /// panels compare the URL with CallbackUrl and OobCallbackUrl, ignoring case; on a match
         /// they hand the result to the authenticator.
         /// </summary>
-        private void InternalNavigating(object sender, WebBrowserNavigatedEventArgs e)
+        private void InternalNavigated(object sender, WebBrowserNavigatedEventArgs e)
         {
             Zoom();
 

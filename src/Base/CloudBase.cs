@@ -269,7 +269,7 @@ namespace QuariBex.Base
 
 
 
-        #region Authorizable Interface Impelementation
+        #region Authorizable Interface Implementation
 
         Authenticator ICloudBase.Authenticator
         {
@@ -1108,7 +1108,7 @@ namespace QuariBex.Base
                 long nWorkCount = 0;
                 do
                 {
-                    nReadCount = responseStream.Read(aData, 0, 4096);
+                    nReadCount = responseStream.Read(aData, 0, aData.Length);
                     contentStream.Write(aData, 0, nReadCount);
                     nWorkCount += nReadCount;
                     OnWorkingProgress(HttpWorkType.Receiving, httpRequestContext, nWorkCount, webResponse.ContentLength);

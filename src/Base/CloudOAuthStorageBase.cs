@@ -34,10 +34,10 @@ namespace QuariBex.Base
         {
             try
             {
-                var mae = (CloudOAuthStorageBase)Activator.CreateInstance(GetType()); 
-                mae.Authenticator.EncryptionKey = Authenticator.EncryptionKey;
-                mae.Authenticator.SetTokens(Authenticator.GetTokens());
-                mae.Open();
+                var testInstance = (CloudOAuthStorageBase)Activator.CreateInstance(GetType()); 
+                testInstance.Authenticator.EncryptionKey = Authenticator.EncryptionKey;
+                testInstance.Authenticator.SetTokens(Authenticator.GetTokens());
+                testInstance.Open();
                 return TokensValidation.TokensAreValid;
             }
             catch (Exception ex)

@@ -90,13 +90,13 @@ namespace QuariBex.Base
         {
             // The match ignores case through ToLower and the first match wins. A null name or a
             // null entry never matches, so a null name returns null.
-            foreach (TItemType tItemType in this)
+            foreach (TItemType item in this)
             {
-                if (tItemType != null && strName != null)
+                if (item != null && strName != null)
                 {
-                    if (tItemType.Name.ToLower() == strName.ToLower())
+                    if (item.Name.ToLower() == strName.ToLower())
                     {
-                        return tItemType;
+                        return item;
                     }
                 }
             }
@@ -104,7 +104,7 @@ namespace QuariBex.Base
         }
         ICloudStorageItem ICloudStorageItemCollection.this[int nIndex]
         {
-            get { return (ICloudStorageItem)this[nIndex]; }
+            get { return this[nIndex]; }
             set { this[nIndex] = (TItemType)value; }
         }
 

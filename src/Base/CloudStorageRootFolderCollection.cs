@@ -41,9 +41,9 @@ namespace QuariBex.Base
         public virtual void SyncToServer()
         {
             // Folders are synced in list order; an exception stops the folders after it.
-            foreach (TFolderType folderType in this)
+            foreach (TFolderType folder in this)
             {
-                folderType.SyncToServer();
+                folder.SyncToServer();
             }
         }
 

@@ -11,12 +11,12 @@ namespace QuariBex.Base
     public abstract class ConnectableComponent : Component, IConnectableObjects, System.IDisposable
     {
         /// <summary>
-        /// A of objects this component is connected to
+        /// A list of objects this component is connected to
         /// </summary>
         private List<object> _connectedComponents = new List<object>();
 
         /// <summary>
-        /// A of objects this component is connected to
+        /// A list of objects this component is connected to
         /// </summary>
         private List<object> ConnectedComponents
         {

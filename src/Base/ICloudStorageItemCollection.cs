@@ -13,7 +13,7 @@ namespace QuariBex.Base
         /// Index access returns the interface type, while name access returns the concrete item.
         /// </summary>
         ICloudStorageItem this[int nItem] { get; set; }
-        new CloudStorageItem this[string strName] { get; set; }
+        CloudStorageItem this[string strName] { get; set; }
         CloudStorageItem AddItem(string strName);
         CloudStorageItem InsertItem();
         CloudStorageItem InsertItem(string strName);

@@ -11,12 +11,12 @@ namespace QuariBex.Base
         /// Lookup by position or by name over queried items.
         /// </summary>
         CloudStorageItem this[int nIndex] { get; set; }
-        new CloudStorageItem this[string strName] { get; set; }
+        CloudStorageItem this[string strName] { get; set; }
         /// <summary>
-        /// strReferer identifies the item to insert or delete.
+        /// strName identifies the item to insert or delete.
         /// </summary>
-        CloudStorageItem InsertItem(string strReferer);
-        CloudStorageItem Delete(string strReferer);
+        CloudStorageItem InsertItem(string strName);
+        CloudStorageItem Delete(string strName);
         void Clear();
         CloudStorageItem FindItemByName(string strName);
         /// <summary>

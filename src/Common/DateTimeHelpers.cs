@@ -72,19 +72,19 @@ namespace QuariBex.Common
                 {
                     if (-1 != timeComponents[0].IndexOf(value: ":"))
                     {
-                        var nTimeAndMins = timeComponents[0].Split(':');
+                        var timeParts = timeComponents[0].Split(':');
 
-                        nHour   = Convert.ToInt16(nTimeAndMins[0]);
-                        nMinute = Convert.ToInt16(nTimeAndMins[1]);
+                        nHour   = Convert.ToInt16(timeParts[0]);
+                        nMinute = Convert.ToInt16(timeParts[1]);
 
-                        if (nTimeAndMins.Length >= 3 && -1 != nTimeAndMins[2].IndexOf(value: "."))
+                        if (timeParts.Length >= 3 && -1 != timeParts[2].IndexOf(value: "."))
                         {
-                            nSeconds = Convert.ToInt16(nTimeAndMins[2].Substring(startIndex: 0,
-                                                                                 length: nTimeAndMins[2].IndexOf(value: ".")));
+                            nSeconds = Convert.ToInt16(timeParts[2].Substring(startIndex: 0,
+                                                                                 length: timeParts[2].IndexOf(value: ".")));
                         }
                         else
                         {
-                            nSeconds = nTimeAndMins.Length < 3 ? 0 : Convert.ToInt16(nTimeAndMins[2]);
+                            nSeconds = timeParts.Length < 3 ? 0 : Convert.ToInt16(timeParts[2]);
                         }
                     }
                     else
