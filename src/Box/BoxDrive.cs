@@ -131,10 +131,10 @@ namespace QuariBex.Box
     public override CloudStorageItemCollection<BoxDriveItem> GetList(string strPath)
     {
       // Only the first 1000 entries of the folder are listed; strPath is passed as a folder ID.
-      MetaDataCollection mdcl = this.GetFileList(strPath, 1000);
-      BoxDriveItemCollection dic = new BoxDriveItemCollection();
-      dic.LoadFromMetaData(mdcl);
-			return dic;
+      MetaDataCollection metaDataCollection = this.GetFileList(strPath, 1000);
+      BoxDriveItemCollection items = new BoxDriveItemCollection();
+      items.LoadFromMetaData(metaDataCollection);
+			return items;
     }
     
     public override void Copy(BoxDriveItem itemToCopy, string strTarget)
@@ -334,8 +334,8 @@ namespace QuariBex.Box
 
       ShareResult result = new ShareResult();
       result.Link = mdInfo.SharedLink.Url;
-      // Expiry is read from the shared link's UntrashedAt field of the response.
-      result.Expiry = DateTimeHelpers.Iso8601ToDateTime(mdInfo.SharedLink.UntrashedAt);
+      // Expiry is read from the shared link's UnsharedAt field of the response.
+      result.Expiry = DateTimeHelpers.Iso8601ToDateTime(mdInfo.SharedLink.UnsharedAt);
       result.Visibility = visibility;
       
       itemToShare.LoadFromMetaData(mdInfo);

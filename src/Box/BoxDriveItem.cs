@@ -74,7 +74,7 @@ namespace QuariBex.Box
 					// fetches again.
 					CloudStorageItemCollection<BoxDriveItem> items = ((BoxDrive)CloudBase).GetList(MetaData.ID);
 					base.Items = new BoxDriveItemCollection();
-					base.Items.AddRange((IEnumerable<BoxDriveItem>)items);
+					base.Items.AddRange(items);
 					base.Items.Parent = this;
 				}
 				return (BoxDriveItemCollection)base.Items;

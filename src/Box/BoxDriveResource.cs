@@ -39,7 +39,7 @@ namespace QuariBex.Box
                 {
                     if (parent is BoxDrive)
                     {
-                        return ((BoxDrive)parent);
+                        return (BoxDrive)parent;
                     }
 
                     parent = ((IParent)parent).Parent;

@@ -13,9 +13,9 @@ namespace QuariBex.Box
         /// </summary>
         public override BoxDriveRootFolder Add(string strRoot)
         {
-            BoxDriveRootFolder myRoot = new BoxDriveRootFolder(strRoot);
-            this.Add(myRoot);
-            return myRoot;
+            BoxDriveRootFolder rootFolder = new BoxDriveRootFolder(strRoot);
+            this.Add(rootFolder);
+            return rootFolder;
         }
 
     }

@@ -57,7 +57,7 @@ namespace QuariBex.Box
 		}
 
 		[DataMember(Name = "created_by")]
-		public UserBase CreateBy
+		public UserBase CreatedBy
 		{
 			get;
 			set;

@@ -31,7 +31,7 @@ namespace QuariBex.Box
 		}
 
 		[DataMember(Name = "vanity_url")]
-		public string VenityUrl
+		public string VanityUrl
 		{
 			get;
 			set;
@@ -48,7 +48,7 @@ namespace QuariBex.Box
 		/// Mapped to unshared_at even though the property name differs.
 		/// </summary>
 		[DataMember(Name = "unshared_at")]
-		public string UntrashedAt
+		public string UnsharedAt
 		{
 			get;
 			set;

@@ -186,7 +186,7 @@ namespace QuariBex.Box
 		/// Enterprise reference, given in user base form.
 		/// </summary>
 		[DataMember(Name = "enterprise")]
-		public UserBase Enterpriese
+		public UserBase Enterprise
 		{
 			get;
 			set;

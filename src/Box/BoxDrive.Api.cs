@@ -77,10 +77,10 @@ namespace QuariBex.Box
       // parent_id is required by the upload endpoint; an empty target folder is not rejected here.
       parameters.AddString("parent_id", strTargetFolderID);
 			if (contentCreatedAt.HasValue)
-				parameters.AddString("content_created_at", QuariBex.Common.DateTimeHelpers.DateTimeToIso8601(contentCreatedAt.Value, "-", ":"));
+				parameters.AddString("content_created_at", DateTimeHelpers.DateTimeToIso8601(contentCreatedAt.Value, "-", ":"));
 
 			if (contentModifiedAt.HasValue)
-				parameters.AddString("content_modified_at", QuariBex.Common.DateTimeHelpers.DateTimeToIso8601(contentModifiedAt.Value, "-", ":"));
+				parameters.AddString("content_modified_at", DateTimeHelpers.DateTimeToIso8601(contentModifiedAt.Value, "-", ":"));
 
       // The attribute fields come before the file part, so the server sees them before the content
       // arrives.
@@ -96,11 +96,11 @@ namespace QuariBex.Box
       CloudStringStream response = new CloudStringStream();
       this.Post(BoxDrive.ApiUploadBase + "/files/content", parameters.Stream, response, new HttpRequestInfo { ContentType = parameters.ContentType });
       
-      EntriesCollection<MetaDataCollection> mdcl = JsonComponentUtil.LoadFromJson<EntriesCollection<MetaDataCollection>>(response.StringData, this);
+      EntriesCollection<MetaDataCollection> entries = JsonComponentUtil.LoadFromJson<EntriesCollection<MetaDataCollection>>(response.StringData, this);
       // The upload endpoint answers with an entries list; the first entry is the stored file. A
       // response without entries yields an empty MetaData, not an error.
-      if (mdcl.Entries != null)
-        return mdcl.Entries[0];
+      if (entries.Entries != null)
+        return entries.Entries[0];
         
       return new MetaData();
     }
@@ -141,9 +141,9 @@ namespace QuariBex.Box
         response,
         new HttpRequestInfo { ContentType = parameters.ContentType, Headers = requestInfo.Headers });
       // A response without entries gives an empty MetaData, as in UploadFile.
-      EntriesCollection<MetaDataCollection> mdcl = JsonComponentUtil.LoadFromJson<EntriesCollection<MetaDataCollection>>(response.StringData, this);
-      if (mdcl.Entries != null)
-        return mdcl.Entries[0];
+      EntriesCollection<MetaDataCollection> entries = JsonComponentUtil.LoadFromJson<EntriesCollection<MetaDataCollection>>(response.StringData, this);
+      if (entries.Entries != null)
+        return entries.Entries[0];
 
       return new MetaData();
     }
@@ -232,7 +232,7 @@ namespace QuariBex.Box
 
 			// Any one share option creates a SharedLink object, and its permission flags are
 			// copied even when null.
-			if ((sharedlinkAccess.HasValue) || (unsharedAt.HasValue) || (fShareCanDownload.HasValue) || (fShareCanDownload.HasValue) || (fShareCanPreview.HasValue))
+			if ((sharedlinkAccess.HasValue) || (unsharedAt.HasValue) || (fShareCanDownload.HasValue) || (fShareCanPreview.HasValue))
 			{
 				md.SharedLink = new SharedLink { Permissions = new Permissions() };
 				if (sharedlinkAccess.HasValue)
@@ -240,7 +240,7 @@ namespace QuariBex.Box
           md.SharedLink.Permissions.CanDownload = fShareCanDownload;
           md.SharedLink.Permissions.CanPreview = fShareCanPreview;
 				if (unsharedAt.HasValue)
-					md.SharedLink.UntrashedAt = DateTimeHelpers.DateTimeToIso8601(unsharedAt.Value, "-", ":");
+					md.SharedLink.UnsharedAt = DateTimeHelpers.DateTimeToIso8601(unsharedAt.Value, "-", ":");
 			}
 
 			// A null tags value is assigned as it stands; it does not clear tags unless the
@@ -326,7 +326,7 @@ namespace QuariBex.Box
             md.SharedLink.Permissions.CanPreview = fSharedCanPreview;
           }
           if (unsharedAt.HasValue)
-          	md.SharedLink.UntrashedAt = DateTimeHelpers.DateTimeToIso8601(unsharedAt.Value, "-", ":");
+          	md.SharedLink.UnsharedAt = DateTimeHelpers.DateTimeToIso8601(unsharedAt.Value, "-", ":");
 			}
       
       if (syncState.HasValue)
