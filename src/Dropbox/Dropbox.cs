@@ -240,7 +240,7 @@ namespace QuariBex.Dropbox
         protected OAuthInitParam HeaderParam { get; set; }
         #endregion
 
-        #region Manage Componet Activeness
+        #region Manage Component Activeness
         /// <summary>
         /// Start the connection to server
         /// </summary>
@@ -284,9 +284,9 @@ namespace QuariBex.Dropbox
         #region Storage Interface
         public override CloudStorageItemCollection<DropboxItem> GetList(string strPath)
         {
-            MetaDataCollection mdc = ListFolder(strPath);
+            MetaDataCollection metaDataCollection = ListFolder(strPath);
             DropboxItemCollection dropItemCollection = new DropboxItemCollection();
-            dropItemCollection.LoadFromMetaData(mdc);
+            dropItemCollection.LoadFromMetaData(metaDataCollection);
             return dropItemCollection;
         }
 
@@ -297,8 +297,8 @@ namespace QuariBex.Dropbox
             // The result is loaded into a new item that is then dropped, so the item passed in is
             // not updated.
             MetaData mdResult = CopyItem(itemToCopy.FullPath, strTarget);
-            DropboxItem dropItemCollection = new DropboxItem(null);
-            dropItemCollection.LoadFromMetaData(mdResult);
+            DropboxItem copiedItem = new DropboxItem(null);
+            copiedItem.LoadFromMetaData(mdResult);
         }
 
         public override void Move(DropboxItem itemToMove, string strTarget)
@@ -402,8 +402,8 @@ namespace QuariBex.Dropbox
         {
             StorageInfo storageInfo = new StorageInfo();
             // The account name and the space figures come from two separate requests.
-            Account accountInfo = JsonComponentUtil.LoadFromJson<Account>(Post(ApiBase + "/users/get_current_account", "", (HttpRequestInfo)null), this);
-            SpaceUsage spaceUsage = JsonComponentUtil.LoadFromJson<SpaceUsage>(Post(ApiBase + "/users/get_space_usage", "", (HttpRequestInfo)null), this);
+            Account accountInfo = JsonComponentUtil.LoadFromJson<Account>(Post(ApiBase + "/users/get_current_account", "", null), this);
+            SpaceUsage spaceUsage = JsonComponentUtil.LoadFromJson<SpaceUsage>(Post(ApiBase + "/users/get_space_usage", "", null), this);
             // The unsigned counts from the service are cast to long; Remaining is allocated minus
             // used, so 2147483648 allocated and 1073741824 used gives 1073741824.
             storageInfo.Total = (long)spaceUsage.Allocation.Allocated;
@@ -423,7 +423,7 @@ namespace QuariBex.Dropbox
         public Account GetAccountInfo()
         {
             RequiredActiveState();
-            return JsonComponentUtil.LoadFromJson<Account>(Post(ApiBase + "/users/get_current_account", "", (HttpRequestInfo)null), this);
+            return JsonComponentUtil.LoadFromJson<Account>(Post(ApiBase + "/users/get_current_account", "", null), this);
         }
 
         /// <summary>
@@ -509,7 +509,7 @@ namespace QuariBex.Dropbox
                 #endregion
             }
 
-            // > 1MB, use chanking upload method
+            // > 1MB, use the chunked upload method
             // Temp chunk length for 4MB
             const int CHUNK_LENGTH = 4 * 1024 * 1024;
             // One 4194304-byte buffer is reused for every read, and each chunk is copied into its
@@ -528,7 +528,7 @@ namespace QuariBex.Dropbox
                 finishParam.CommitInfo.ClientModified = DateTimeHelpers.DateTimeToIso8601(
                         contentModifiedAt.Value, "-", ":", "");
 
-            HttpRequestInfo requestInfo2 = new HttpRequestInfo { ContentType = "application/octet-stream" };
+            HttpRequestInfo chunkRequestInfo = new HttpRequestInfo { ContentType = "application/octet-stream" };
 
             // The first chunk read opens the session, and every later chunk is appended to it.
             bool alreadyStarted = false;
@@ -542,9 +542,9 @@ namespace QuariBex.Dropbox
 
                 if (!alreadyStarted)
                 {
-                    requestInfo2.Headers["Dropbox-API-Arg"] = JsonComponentUtil.GetJsonFrom(startParam, true, true);
+                    chunkRequestInfo.Headers["Dropbox-API-Arg"] = JsonComponentUtil.GetJsonFrom(startParam, true, true);
                     // 1. call start api using 
-                    Post(ApiContentBase + "/files/upload_session/start", nextStream, chunkOutStream, requestInfo2);
+                    Post(ApiContentBase + "/files/upload_session/start", nextStream, chunkOutStream, chunkRequestInfo);
                     UploadSessionStartResult startResult = JsonComponentUtil.LoadFromJson<UploadSessionStartResult>(chunkOutStream.StringData, this);
 
                     // 2. prepare for append operation
@@ -562,18 +562,18 @@ namespace QuariBex.Dropbox
                     // second time.
                     continue;
                 }
-                requestInfo2.Headers["Dropbox-API-Arg"] = JsonComponentUtil.GetJsonFrom(appendParam, true, true);
+                chunkRequestInfo.Headers["Dropbox-API-Arg"] = JsonComponentUtil.GetJsonFrom(appendParam, true, true);
                 //2. call append operation
-                Post(ApiContentBase + "/files/upload_session/append_v2", nextStream, chunkOutStream, requestInfo2);
+                Post(ApiContentBase + "/files/upload_session/append_v2", nextStream, chunkOutStream, chunkRequestInfo);
                 // A 5 MB file ends with both offsets at 5242880: 4194304 from the start call plus
                 // 1048576 from one append.
                 appendParam.Cursor.Offset += (ulong)nextStream.Length;
                 // update offset
                 finishParam.Cursor.Offset += (ulong)nextStream.Length;
             }
-            requestInfo2.Headers["Dropbox-API-Arg"] = JsonComponentUtil.GetJsonFrom(finishParam, true, true);
+            chunkRequestInfo.Headers["Dropbox-API-Arg"] = JsonComponentUtil.GetJsonFrom(finishParam, true, true);
             //3. call finish operation
-            Post(ApiContentBase + "/files/upload_session/finish", new MemoryStream(), chunkOutStream, requestInfo2);
+            Post(ApiContentBase + "/files/upload_session/finish", new MemoryStream(), chunkOutStream, chunkRequestInfo);
             return JsonComponentUtil.LoadFromJson<MetaData>(chunkOutStream.StringData, this);
         }
 
@@ -595,7 +595,7 @@ namespace QuariBex.Dropbox
             requestInfo.Headers["Dropbox-API-Arg"] =
                JsonComponentUtil.GetJsonFrom(downParam, true, true);
 
-            // Download api doestn't need any stream to be posted
+            // Download api doesn't need any stream to be posted
             Post(ApiContentBase + "/files/download", new MemoryStream(), stream, requestInfo);
         }
 
@@ -754,19 +754,19 @@ namespace QuariBex.Dropbox
 
         protected override void ProcessError(CloudResponse cloudResponse, Stream responseStream)
         {
-            CloudStringStream str = new CloudStringStream();
+            CloudStringStream body = new CloudStringStream();
             // The body is read into a string once, so it can still be reported whole if it does
             // not parse as JSON.
-            responseStream.CopyTo(str);
+            responseStream.CopyTo(body);
             ErrorResponse response = null;
             try
             {
-                response = JsonComponentUtil.LoadFromJson<ErrorResponse>(str.StringData, this);
+                response = JsonComponentUtil.LoadFromJson<ErrorResponse>(body.StringData, this);
             }
             catch
             {
                 // A body that is not JSON is reported raw along with the HTTP status.
-                throw new CloudWebException(cloudResponse.StatusCode, str.StringData);
+                throw new CloudWebException(cloudResponse.StatusCode, body.StringData);
             }
             throw new CloudWebException(cloudResponse.StatusCode, response.Message);
         }

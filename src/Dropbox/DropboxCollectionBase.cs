@@ -55,10 +55,10 @@ namespace QuariBex.Dropbox
         #region Utils
         private void SetParent()
         {
-            foreach (T current in (IEnumerable<T>)this)
+            foreach (T current in this)
             {
                 if (current is IDropboxComponent)
-                    ((IDropboxComponent)((object)current)).Parent = this;
+                    ((IDropboxComponent)current).Parent = this;
             }
         }
         #endregion

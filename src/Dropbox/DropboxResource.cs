@@ -26,16 +26,16 @@ namespace QuariBex.Dropbox
         {
             get
             {
-                var tmpParent = Parent;
+                var parent = Parent;
 
-                while (tmpParent != null)
+                while (parent != null)
                 {
-                    if (tmpParent is Dropbox dropboxParent)
+                    if (parent is Dropbox dropboxParent)
                     {
                         return dropboxParent;
                     }
 
-                    tmpParent = ((IDropboxComponent)tmpParent).Parent;
+                    parent = ((IDropboxComponent)parent).Parent;
                 }
 
                 return null;
