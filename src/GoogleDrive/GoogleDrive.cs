@@ -33,16 +33,16 @@ namespace QuariBex.GoogleDrive
 		{
 			RequiredActiveState();
 
-			RequestParameters hlrpRequestParameters = new RequestParameters();
+			RequestParameters requestParameters = new RequestParameters();
 			// A null flag becomes the string "" after ToString, so includeSubscribed is then sent
 			// empty.
-			hlrpRequestParameters["includeSubscribed"] = fIncludeSubscribed.ToString().ToLower();
+			requestParameters["includeSubscribed"] = fIncludeSubscribed.ToString().ToLower();
 			if (nMaxChangeIDCount.HasValue)
-				hlrpRequestParameters["maxChangeIdCount"] = nMaxChangeIDCount.ToString().ToLower();
+				requestParameters["maxChangeIdCount"] = nMaxChangeIDCount.ToString().ToLower();
 			if (nStartChangeID.HasValue)
-				hlrpRequestParameters["startChangeId"] = nStartChangeID.ToString().ToLower();
+				requestParameters["startChangeId"] = nStartChangeID.ToString().ToLower();
 
-			string strResponseJson = Get(ApiBase + "/about?" + hlrpRequestParameters.Text);
+			string strResponseJson = Get(ApiBase + "/about?" + requestParameters.Text);
 			return JsonComponentUtil.LoadFromJson<DriveAbout>(strResponseJson, this);
 		}
 
@@ -245,20 +245,19 @@ namespace QuariBex.GoogleDrive
 
 			var newTitle = new MetaData { Title = strNewName };
 
-			// Patch writes the request from patchResponse and the reply into patchMetaData. The
-			// names are swapped relative to their roles.
+			// Patch sends patchRequest and writes the reply into patchMetaData.
 			var patchMetaData = new CloudStringStream();
-			var patchResponse = new CloudStringStream();
+			var patchRequest = new CloudStringStream();
 
-			patchResponse.StringData = JsonComponentUtil.GetJsonFrom(newTitle);
-			var hlrp = new RequestParameters();
+			patchRequest.StringData = JsonComponentUtil.GetJsonFrom(newTitle);
+			var requestParameters = new RequestParameters();
 			// "nochange" keeps the modified date of the file unchanged when only the title
 			// changes.
-			hlrp["modifiedDateBehavior"] = "nochange";
+			requestParameters["modifiedDateBehavior"] = "nochange";
 
-			var hlhri = new HttpRequestInfo { ContentType = "application/json; charset=UTF-8" };
+			var requestInfo = new HttpRequestInfo { ContentType = "application/json; charset=UTF-8" };
 
-			Patch(ApiBase + "/files/" + itemToRename.MetaData.ID + "?" + hlrp.Text, patchResponse, patchMetaData, hlhri);
+			Patch(ApiBase + "/files/" + itemToRename.MetaData.ID + "?" + requestParameters.Text, patchRequest, patchMetaData, requestInfo);
 
 			var renamedFile = JsonComponentUtil.LoadFromJson<MetaData>(patchMetaData.StringData, this);
 
@@ -275,23 +274,23 @@ namespace QuariBex.GoogleDrive
 			if (!dateTimeLastModified.HasValue)
 				return;
 
-			var newTitle = new MetaData();
+			var newModifiedDate = new MetaData();
 			// The separators produce an ISO 8601 string such as 2000-01-02T03:04:05, with no
 			// fraction separator.
-			newTitle.ModifiedDate = DateTimeHelpers.DateTimeToIso8601((DateTime)dateTimeLastModified, "-", ":", "");
+			newModifiedDate.ModifiedDate = DateTimeHelpers.DateTimeToIso8601((DateTime)dateTimeLastModified, "-", ":", "");
 
 			var patchMetaData = new CloudStringStream();
-			var patchResponse = new CloudStringStream();
+			var patchRequest = new CloudStringStream();
 
-			patchResponse.StringData = JsonComponentUtil.GetJsonFrom(newTitle);
-			var hlrp = new RequestParameters();
+			patchRequest.StringData = JsonComponentUtil.GetJsonFrom(newModifiedDate);
+			var requestParameters = new RequestParameters();
 			// "fromBody" makes the service take the modified date from the JSON body instead of
 			// the current time.
-			hlrp["modifiedDateBehavior"] = "fromBody";
+			requestParameters["modifiedDateBehavior"] = "fromBody";
 
-			var hlhri = new HttpRequestInfo { ContentType = "application/json; charset=UTF-8" };
+			var requestInfo = new HttpRequestInfo { ContentType = "application/json; charset=UTF-8" };
 
-			Patch(ApiBase + "/files/" + itemToSet.MetaData.ID + "?" + hlrp.Text, patchResponse, patchMetaData, hlhri);
+			Patch(ApiBase + "/files/" + itemToSet.MetaData.ID + "?" + requestParameters.Text, patchRequest, patchMetaData, requestInfo);
 
 			var patchedFile = JsonComponentUtil.LoadFromJson<MetaData>(patchMetaData.StringData, this);
 
@@ -377,13 +376,13 @@ namespace QuariBex.GoogleDrive
 					strSearchQuery = "'" + strFolderID + "' in parents and trashed=" + fTrashed.ToString().ToLower();
 			}
 
-			RequestParameters hlrpRequestParameters = new RequestParameters();
+			RequestParameters requestParameters = new RequestParameters();
 			if (nMaxResults.HasValue)
-				hlrpRequestParameters["maxResults"] = nMaxResults.ToString();
+				requestParameters["maxResults"] = nMaxResults.ToString();
 			if (strSearchQuery != null)
-				hlrpRequestParameters["q"] = strSearchQuery;
+				requestParameters["q"] = strSearchQuery;
 
-			string strUrl = ApiBase + "/files?" + hlrpRequestParameters.Text;
+			string strUrl = ApiBase + "/files?" + requestParameters.Text;
 			string strResponseJson = Get(strUrl);
 
 			var resultList = JsonComponentUtil.LoadFromJson<ListResult<MetaDataCollection>>(strResponseJson, this);
@@ -439,12 +438,12 @@ namespace QuariBex.GoogleDrive
 			// The upload type is built from the enum name in lower case.
 			string strMimeType = "application/vnd.google-apps." + SupportedMimeTypes.Unknown.ToString().ToLower();
 
-			RequestParameters hlrpRequestParameters = new RequestParameters();
+			RequestParameters requestParameters = new RequestParameters();
 			if (!String.IsNullOrEmpty(strFileID))
-				hlrpRequestParameters["newRevision"] = "true";
+				requestParameters["newRevision"] = "true";
 
-			HttpRequestInfo hlhri = new HttpRequestInfo { ContentType = strMimeType};
-			CloudStringStream cssResponseStream = new CloudStringStream();
+			HttpRequestInfo requestInfo = new HttpRequestInfo { ContentType = strMimeType};
+			CloudStringStream responseStream = new CloudStringStream();
 
 			// MimeType is set to empty, so the type in the metadata body stays blank. The content
 			// type is given per part or by the X-Upload-Content-Type header.
@@ -467,41 +466,41 @@ namespace QuariBex.GoogleDrive
 			if (stream.Length < (1024 * 1024))
 			{
 				// If the size is less than 1 MB perform a multipart upload request
-				hlrpRequestParameters["uploadType"] = "multipart";
+				requestParameters["uploadType"] = "multipart";
 
-				RequestParameters hlrpPostContent = new RequestParameters();
+				RequestParameters postContent = new RequestParameters();
 
 				// The first part carries the JSON metadata (title, parents, modified date). The
 				// second part carries the file bytes. This order is the one the multipart upload
 				// expects.
-				hlrpPostContent.AddStream(" ", "", new CloudStringStream { StringData = JsonComponentUtil.GetJsonFrom<MetaData>(requestBody) }, "", null, "Content-Type: application/json\r\n");
+				postContent.AddStream(" ", "", new CloudStringStream { StringData = JsonComponentUtil.GetJsonFrom<MetaData>(requestBody) }, "", null, "Content-Type: application/json\r\n");
 				// The part's Content-Type is taken from the file extension, not from strMimeType.
-				hlrpPostContent.AddStream("  ", "", stream, strMimeType.ToString().ToLower(), null, "Content-Type: " + MimeType.GetMimeType(Path.GetExtension(strFileName)));
+				postContent.AddStream("  ", "", stream, strMimeType.ToLower(), null, "Content-Type: " + MimeType.GetMimeType(Path.GetExtension(strFileName)));
 
-				Stream file = hlrpPostContent.Stream;
+				Stream file = postContent.Stream;
 
 				// Automatic authorization is turned off, and the bearer token is set by hand from
 				// the stored access_token value. The same pattern is used for the resumable branch
 				// below.
-				hlhri.DontSendAuthorization = true;
+				requestInfo.DontSendAuthorization = true;
 				// This marks the body as multipart. The content type then comes from the built
 				// parameters, which include the boundary.
-				hlhri.ContainsMultipartRequest = true;
-				hlhri.ContentType = hlrpPostContent.ContentType;
-				hlhri.Headers["Authorization"] = "Bearer " + Authenticator.GetValues("access_token");
+				requestInfo.ContainsMultipartRequest = true;
+				requestInfo.ContentType = postContent.ContentType;
+				requestInfo.Headers["Authorization"] = "Bearer " + Authenticator.GetValues("access_token");
 
 				// When a file ID is present, the upload replaces the content of that file with
 				// PUT, and newRevision is set above. Without an ID, POST creates a new file.
 				if (!String.IsNullOrEmpty(strFileID))
-					Put(ApiUploadBase + "/files/" + strFileID + "?" + hlrpRequestParameters.Text, file, cssResponseStream, hlhri);
+					Put(ApiUploadBase + "/files/" + strFileID + "?" + requestParameters.Text, file, responseStream, requestInfo);
 				else
-					Post(ApiUploadBase + "/files?" + hlrpRequestParameters.Text, file, cssResponseStream, hlhri);
+					Post(ApiUploadBase + "/files?" + requestParameters.Text, file, responseStream, requestInfo);
 			}
 			else
 			{
 				// If the size more thant 1 MB perform a resumable upload by dividing
 				// the file into chunks
-				hlrpRequestParameters["uploadType"] = "resumable";
+				requestParameters["uploadType"] = "resumable";
 
 				// The chunk size equals the multipart threshold, so every resumable upload needs
 				// at least one full 1 MB chunk.
@@ -513,27 +512,27 @@ namespace QuariBex.GoogleDrive
 				CloudStringStream postMetaData = new CloudStringStream();
 				postMetaData.StringData = JsonComponentUtil.GetJsonFrom<MetaData>(requestBody);
 
-				hlhri.ContentType = "application/json; charset=UTF-8";
-				hlhri.DontSendAuthorization = true;
-				hlhri.Headers["Authorization"] = "Bearer " + Authenticator.GetValues("access_token");
-				hlhri.Headers["X-Upload-Content-Type"] = MimeType.GetMimeType(Path.GetExtension(strFileName));
+				requestInfo.ContentType = "application/json; charset=UTF-8";
+				requestInfo.DontSendAuthorization = true;
+				requestInfo.Headers["Authorization"] = "Bearer " + Authenticator.GetValues("access_token");
+				requestInfo.Headers["X-Upload-Content-Type"] = MimeType.GetMimeType(Path.GetExtension(strFileName));
 				// The declared length must match the total in the Content-Range headers sent
 				// later.
-				hlhri.Headers["X-Upload-Content-Length"] = stream.Length.ToString();
+				requestInfo.Headers["X-Upload-Content-Length"] = stream.Length.ToString();
 
 				string strResumableUploadUrl = "";
 				if (String.IsNullOrEmpty(strFileID))
-					strResumableUploadUrl = Post(ApiUploadBase + "/files?" + hlrpRequestParameters.Text, postMetaData, cssResponseStream, hlhri).Headers["Location"];
+					strResumableUploadUrl = Post(ApiUploadBase + "/files?" + requestParameters.Text, postMetaData, responseStream, requestInfo).Headers["Location"];
 				else
-					strResumableUploadUrl = Put(ApiUploadBase + "/files/" + strFileID + "?" + hlrpRequestParameters.Text, postMetaData, cssResponseStream, hlhri).Headers["Location"];
+					strResumableUploadUrl = Put(ApiUploadBase + "/files/" + strFileID + "?" + requestParameters.Text, postMetaData, responseStream, requestInfo).Headers["Location"];
 
 				long lStart = 0, lEnd = 0;
 				// The session request's headers (Authorization, X-Upload-*) are removed here. Each
 				// chunk request then carries only the Content-Range header set inside the loop.
-				hlhri.Headers.Clear();
+				requestInfo.Headers.Clear();
 				// Errors are not thrown by the request itself. This lets the 308 status reach the
 				// loop, which handles every non-final status on its own.
-				hlhri.IgnoreErrors = true;
+				requestInfo.IgnoreErrors = true;
 
 				// Upload by chunks
 				// Repeat until we reached the end of the stream
@@ -551,8 +550,8 @@ namespace QuariBex.GoogleDrive
 					// The header reads, for example, "bytes 0-1048575/3000000". The total is
 					// always the full stream length, so the service can tell which chunk is the
 					// last one.
-					hlhri.Headers["Content-Range"] = "bytes " + lStart.ToString() + "-" + lEnd.ToString() + "/" + stream.Length;
-					CloudResponse crResponse = Put(strResumableUploadUrl, ms, cssResponseStream, hlhri);
+					requestInfo.Headers["Content-Range"] = "bytes " + lStart.ToString() + "-" + lEnd.ToString() + "/" + stream.Length;
+					CloudResponse crResponse = Put(strResumableUploadUrl, ms, responseStream, requestInfo);
 					// Stop if the upload is complete
 					if (crResponse.StatusCode == HttpStatusCode.OK || crResponse.StatusCode == HttpStatusCode.Created)
 						break;
@@ -570,16 +569,16 @@ namespace QuariBex.GoogleDrive
 						// the stream and those bytes are read and sent again.
 						stream.Seek(lStart, SeekOrigin.Begin);
 					}
-					else if (!OnError(crResponse, cssResponseStream))
+					else if (!OnError(crResponse, responseStream))
 					{
-						ProcessError(crResponse, cssResponseStream);
+						ProcessError(crResponse, responseStream);
 					}
 				}
 			}
 
 			// The final response holds the metadata of the uploaded file. For a resumable upload
 			// this is the body of the last chunk response.
-			return JsonComponentUtil.LoadFromJson<MetaData>(cssResponseStream.StringData, this);
+			return JsonComponentUtil.LoadFromJson<MetaData>(responseStream.StringData, this);
 		}
 
 		/// <summary>
@@ -609,29 +608,29 @@ namespace QuariBex.GoogleDrive
 
 			RequiredActiveState();
 
-			RequestParameters hlrpRequestParameters = new RequestParameters();
+			RequestParameters requestParameters = new RequestParameters();
 			if (fConvert.HasValue)
-				hlrpRequestParameters["convert"] = fConvert.ToString().ToLower();
+				requestParameters["convert"] = fConvert.ToString().ToLower();
 			if (fNewRevision.HasValue)
-				hlrpRequestParameters["newRevision"] = fNewRevision.ToString().ToLower();
+				requestParameters["newRevision"] = fNewRevision.ToString().ToLower();
 			if (fOcr.HasValue)
-				hlrpRequestParameters["ocr"] = fOcr.ToString().ToLower();
+				requestParameters["ocr"] = fOcr.ToString().ToLower();
 			if (strOcrLanguage != null)
-				hlrpRequestParameters["ocrLanguage"] = strOcrLanguage.ToString().ToLower();
+				requestParameters["ocrLanguage"] = strOcrLanguage.ToLower();
 			if (fPinned.HasValue)
-				hlrpRequestParameters["pinned"] = fPinned.ToString().ToLower();
+				requestParameters["pinned"] = fPinned.ToString().ToLower();
 			if (fSetModifiedDate.HasValue)
-				hlrpRequestParameters["setModifiedDate"] = fSetModifiedDate.ToString().ToLower();
+				requestParameters["setModifiedDate"] = fSetModifiedDate.ToString().ToLower();
 			if (strTimedTextLanguage != null)
-				hlrpRequestParameters["timedTextLanguage"] = strTimedTextLanguage.ToString().ToLower();
+				requestParameters["timedTextLanguage"] = strTimedTextLanguage.ToLower();
 			if (strTimedTextTrackName != null)
-				hlrpRequestParameters["timedTextTrackName"] = strTimedTextTrackName.ToString().ToLower();
+				requestParameters["timedTextTrackName"] = strTimedTextTrackName.ToLower();
 			if (fUpdateViewedDate.HasValue)
-				hlrpRequestParameters["updateViewedDate"] = fUpdateViewedDate.ToString().ToLower();
+				requestParameters["updateViewedDate"] = fUpdateViewedDate.ToString().ToLower();
 			if (fUseContentAsIndexableText.HasValue)
-				hlrpRequestParameters["useContentAsIndexableText"] = fUseContentAsIndexableText.ToString().ToLower();
+				requestParameters["useContentAsIndexableText"] = fUseContentAsIndexableText.ToString().ToLower();
 
-			string strJson = Patch(ApiBase + "/files/" + strFileID + "?" + hlrpRequestParameters.Text, JsonComponentUtil.GetJsonFrom(metaData));
+			string strJson = Patch(ApiBase + "/files/" + strFileID + "?" + requestParameters.Text, JsonComponentUtil.GetJsonFrom(metaData));
 			return JsonComponentUtil.LoadFromJson<MetaData>(strJson, this);
 		}
 
@@ -674,26 +673,26 @@ namespace QuariBex.GoogleDrive
 
 			RequiredActiveState();
 
-			RequestParameters hlrpRequestParameters = new RequestParameters();
+			RequestParameters requestParameters = new RequestParameters();
 			if (fConvert.HasValue)
-				hlrpRequestParameters["convert"] = fConvert.ToString().ToLower();
+				requestParameters["convert"] = fConvert.ToString().ToLower();
 			if (fOcr.HasValue)
-				hlrpRequestParameters["ocr"] = fOcr.ToString().ToLower();
+				requestParameters["ocr"] = fOcr.ToString().ToLower();
 			
 			if (!String.IsNullOrWhiteSpace(strOcrLanguage))
-				hlrpRequestParameters["ocrLanguage"] = strOcrLanguage;
+				requestParameters["ocrLanguage"] = strOcrLanguage;
 			if (fPinned.HasValue)
-				hlrpRequestParameters["pinned"] = fPinned.ToString().ToLower();
+				requestParameters["pinned"] = fPinned.ToString().ToLower();
 			if (!String.IsNullOrWhiteSpace(strTimedTextLanguage))
-				hlrpRequestParameters["timedTextLanguage"] = strTimedTextLanguage;
+				requestParameters["timedTextLanguage"] = strTimedTextLanguage;
 			if (!String.IsNullOrWhiteSpace(strTimedTextTrackName))
-				hlrpRequestParameters["timedTextTrackName"] = strTimedTextTrackName;
+				requestParameters["timedTextTrackName"] = strTimedTextTrackName;
 
 			// The enum name is sent in upper case as the visibility value.
 			if (visibility.HasValue)
-				hlrpRequestParameters["visibility"] = visibility.ToString().ToUpper();
+				requestParameters["visibility"] = visibility.ToString().ToUpper();
 
-			string strJson = Post(ApiBase + "/files/" + strFileID + "/copy?" + hlrpRequestParameters.Text, JsonComponentUtil.GetJsonFrom(target));
+			string strJson = Post(ApiBase + "/files/" + strFileID + "/copy?" + requestParameters.Text, JsonComponentUtil.GetJsonFrom(target));
 			return JsonComponentUtil.LoadFromJson<MetaData>(strJson, this);
 		}
 
@@ -809,16 +808,16 @@ namespace QuariBex.GoogleDrive
 		{
 			RequiredActiveState();
 
-			WatchRequest wrForRequest = new WatchRequest();
-			wrForRequest.Address = strAddress;
-			wrForRequest.Token = strToken;
-			wrForRequest.Id = strID;
+			WatchRequest watchRequest = new WatchRequest();
+			watchRequest.Address = strAddress;
+			watchRequest.Token = strToken;
+			watchRequest.Id = strID;
 			if (!String.IsNullOrEmpty(strType))
-				wrForRequest.Type = strType;
+				watchRequest.Type = strType;
 			// The time-to-live is passed as text in seconds.
-			wrForRequest.Params.Ttl = strTTL;
+			watchRequest.Params.Ttl = strTTL;
 
-			return JsonComponentUtil.LoadFromJson<WatchRequestResponse>(Post(ApiBase + "/files/" + strFileID + "/watch", JsonComponentUtil.GetJsonFrom(wrForRequest)), this);
+			return JsonComponentUtil.LoadFromJson<WatchRequestResponse>(Post(ApiBase + "/files/" + strFileID + "/watch", JsonComponentUtil.GetJsonFrom(watchRequest)), this);
 		}
 
 		/// <summary>
@@ -897,11 +896,11 @@ namespace QuariBex.GoogleDrive
 
 			RequiredActiveState();
 
-			RequestParameters hlrpRequestParameters = new RequestParameters();
+			RequestParameters requestParameters = new RequestParameters();
 			if (!String.IsNullOrEmpty(strEmailMessage))
-				hlrpRequestParameters["emailMessage"] = strEmailMessage;
+				requestParameters["emailMessage"] = strEmailMessage;
 			if (fSendNotificationEmails.HasValue)
-				hlrpRequestParameters["sendNotificationEmails"] = fSendNotificationEmails.ToString().ToLower();
+				requestParameters["sendNotificationEmails"] = fSendNotificationEmails.ToString().ToLower();
 
 			var permission = new UserPermission() { Role = role, PermissionType = accountType, Value = strValue };
 			permission.AdditionalRoles = new StringList();
@@ -909,7 +908,7 @@ namespace QuariBex.GoogleDrive
 				foreach (string s in additionalRoles)
 					permission.AdditionalRoles.Add(s);
 
-			string strJson = Post(ApiBase + "/files/" + strFileID + "/permissions?" + hlrpRequestParameters.Text, JsonComponentUtil.GetJsonFrom(permission), new HttpRequestInfo { ContentType = "application/json" });
+			string strJson = Post(ApiBase + "/files/" + strFileID + "/permissions?" + requestParameters.Text, JsonComponentUtil.GetJsonFrom(permission), new HttpRequestInfo { ContentType = "application/json" });
 			return JsonComponentUtil.LoadFromJson<UserPermission>(strJson, this);
 		}
 
@@ -931,12 +930,12 @@ namespace QuariBex.GoogleDrive
 
 			RequiredActiveState();
 
-			RequestParameters hlrpRequestParameters = new RequestParameters();
+			RequestParameters requestParameters = new RequestParameters();
 			if (fTransferOwnership.HasValue)
-				hlrpRequestParameters["transferOwnership"] = fTransferOwnership.ToString().ToLower();
+				requestParameters["transferOwnership"] = fTransferOwnership.ToString().ToLower();
 
 
-			string strJson = Patch(ApiBase + "/files/" + strFileID + "/permissions/" + strPermissionID + "?" + hlrpRequestParameters.Text, JsonComponentUtil.GetJsonFrom(userPermission));
+			string strJson = Patch(ApiBase + "/files/" + strFileID + "/permissions/" + strPermissionID + "?" + requestParameters.Text, JsonComponentUtil.GetJsonFrom(userPermission));
 			return JsonComponentUtil.LoadFromJson<UserPermission>(strJson, this);
 		}
 
@@ -958,11 +957,11 @@ namespace QuariBex.GoogleDrive
 
 			RequiredActiveState();
 
-			RequestParameters hlrpRequestParameters = new RequestParameters();
+			RequestParameters requestParameters = new RequestParameters();
 			if (fTransferOwnership.HasValue)
-				hlrpRequestParameters["transferOwnership"] = fTransferOwnership.ToString().ToLower();
+				requestParameters["transferOwnership"] = fTransferOwnership.ToString().ToLower();
 			
-			string strJson = Put(ApiBase + "/files/" + strFileID + "/permissions/" + strPermissionID + "?" + hlrpRequestParameters.Text, JsonComponentUtil.GetJsonFrom(userPermission));
+			string strJson = Put(ApiBase + "/files/" + strFileID + "/permissions/" + strPermissionID + "?" + requestParameters.Text, JsonComponentUtil.GetJsonFrom(userPermission));
 			return JsonComponentUtil.LoadFromJson<UserPermission>(strJson, this);
 		}
 
@@ -1042,14 +1041,14 @@ namespace QuariBex.GoogleDrive
 			// instead of being thrown.
 			try
 			{
-				RequestParameters hlrpRequestParameters = new RequestParameters();
-				hlrpRequestParameters["client_id"] = Authenticator.ClientID;
-				hlrpRequestParameters["client_secret"] = Authenticator.ClientSecret;
-				hlrpRequestParameters["refresh_token"] = Authenticator.GetValues("refresh_token");
-				hlrpRequestParameters["grant_type"] = "refresh_token";
+				RequestParameters requestParameters = new RequestParameters();
+				requestParameters["client_id"] = Authenticator.ClientID;
+				requestParameters["client_secret"] = Authenticator.ClientSecret;
+				requestParameters["refresh_token"] = Authenticator.GetValues("refresh_token");
+				requestParameters["grant_type"] = "refresh_token";
 
 				// This is the standard refresh-token grant, sent as a URL-encoded form.
-				string responseJson = Post(Authenticator.AccessTokenUrl, hlrpRequestParameters.Text, new HttpRequestInfo { DontSendAuthorization = true, ContentType = "application/x-www-form-urlencoded" });
+				string responseJson = Post(Authenticator.AccessTokenUrl, requestParameters.Text, new HttpRequestInfo { DontSendAuthorization = true, ContentType = "application/x-www-form-urlencoded" });
 
 				var authToken = JsonComponentUtil.LoadFromJson<OAuthToken>(responseJson, this);
 
@@ -1073,19 +1072,19 @@ namespace QuariBex.GoogleDrive
 		{
 			// The body is copied first so it can be read as text, both for JSON parsing and as a
 			// fallback message.
-			var strResponseJson = new CloudStringStream();
-			responseStream.CopyTo(strResponseJson);
+			var responseBody = new CloudStringStream();
+			responseStream.CopyTo(responseBody);
 
 			ErrorResponse er;
 			try
 			{
-				er = JsonComponentUtil.LoadFromJson<ErrorResponse>(strResponseJson.StringData, this);
+				er = JsonComponentUtil.LoadFromJson<ErrorResponse>(responseBody.StringData, this);
 			}
 			catch
 			{
 				// If the body is not a JSON error object, the raw text becomes the exception
 				// message. This method never returns normally.
-				throw new CloudWebException(cloudResponse.StatusCode, strResponseJson.StringData);
+				throw new CloudWebException(cloudResponse.StatusCode, responseBody.StringData);
 			}
 			throw new CloudWebException(cloudResponse.StatusCode, er.Error.Message, er.Error.Code);
 		}

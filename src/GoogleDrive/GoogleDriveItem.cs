@@ -74,7 +74,7 @@ namespace QuariBex.GoogleDrive
 					// fetches again.
 					CloudStorageItemCollection<GoogleDriveItem> items = ((GoogleDrive)CloudBase).GetList(MetaData.ID);
 					base.Items = new GoogleDriveItemCollection();
-					base.Items.AddRange((IEnumerable<GoogleDriveItem>)items);
+					base.Items.AddRange(items);
 					base.Items.Parent = this;
 				}
 				return (GoogleDriveItemCollection)base.Items;

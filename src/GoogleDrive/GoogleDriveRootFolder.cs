@@ -29,7 +29,7 @@ namespace QuariBex.GoogleDrive
 					// The flag is set before the items are added so that a reentrant read of Items
 					// during AddRange cannot start a second fetch.
 					_items.LoadedFromServer = true;
-					_items.AddRange((IEnumerable<GoogleDriveItem>)items);
+					_items.AddRange(items);
 					_items.Parent = this;
 					InternalItems = _items;
 				}

@@ -13,9 +13,9 @@ namespace QuariBex.GoogleDrive
         /// </summary>
         public override GoogleDriveRootFolder Add(string strRoot)
         {
-            GoogleDriveRootFolder myRoot = new GoogleDriveRootFolder(strRoot);
-            this.Add(myRoot);
-            return myRoot;
+            GoogleDriveRootFolder rootFolder = new GoogleDriveRootFolder(strRoot);
+            this.Add(rootFolder);
+            return rootFolder;
         }
 
     }
