@@ -223,7 +223,7 @@ namespace QuariBex.HiDrive
         {
             if (itemToCopy == null)
             {
-                throw new System.ArgumentNullException("itemToCopy");
+                throw new ArgumentNullException("itemToCopy");
             }
 
             if (String.IsNullOrEmpty(strTarget))
@@ -245,7 +245,7 @@ namespace QuariBex.HiDrive
         {
             if (itemToMove == null)
             {
-                throw new System.ArgumentNullException("itemToMove");
+                throw new ArgumentNullException("itemToMove");
             }
 
             if (String.IsNullOrEmpty(strTarget))
@@ -265,7 +265,7 @@ namespace QuariBex.HiDrive
         {
             if (itemToUpload == null)
             {
-                throw new System.ArgumentNullException("itemToUpload");
+                throw new ArgumentNullException("itemToUpload");
             }
 
             // A folder has no stream, so uploading a folder means creating it.
@@ -306,7 +306,7 @@ namespace QuariBex.HiDrive
         {
             if (itemToUpdate == null)
             {
-                throw new System.ArgumentNullException("itemToUpdate");
+                throw new ArgumentNullException("itemToUpdate");
             }
 
             // A folder has no content to send, so updating it does nothing.
@@ -447,7 +447,7 @@ namespace QuariBex.HiDrive
             // The creation time cannot be set here. Only the modification time is sent.
             if (itemToSet == null)
             {
-                throw new System.ArgumentNullException("itemToSet");
+                throw new ArgumentNullException("itemToSet");
             }
 
             // dateTimeCreated is not used.

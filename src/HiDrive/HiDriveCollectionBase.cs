@@ -41,16 +41,16 @@ namespace QuariBex.HiDrive
             {
                 // The parent chain is walked upward until the HiDrive instance is found. Every
                 // parent on the way must implement IHiDriveComponent, or the cast throws.
-                var item = this.Parent;
+                var parent = this.Parent;
 
-                while (item != null)
+                while (parent != null)
                 {
-                    if (item is HiDrive)
+                    if (parent is HiDrive)
                     {
-                        return (HiDrive)item;
+                        return (HiDrive)parent;
                     }
 
-                    item = ((IHiDriveComponent)item).Parent;
+                    parent = ((IHiDriveComponent)parent).Parent;
                 }
 
                 // Returns null when the chain ends without reaching a HiDrive, for example when no

@@ -253,7 +253,7 @@ namespace QuariBex.HiDrive
             // Only "dir" sets the type to Folder. Any other type leaves ItemType unchanged.
             if (metaData.Type == "dir")
             {
-                this.ItemType = QuariBex.Base.ItemType.Folder;
+                this.ItemType = ItemType.Folder;
             }
         }
     }

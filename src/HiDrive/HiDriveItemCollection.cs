@@ -57,10 +57,10 @@ namespace QuariBex.HiDrive
             // adding to it.
             base.Clear();
 
-            foreach (MetaData item in metaDataCollection)
+            foreach (MetaData metaData in metaDataCollection)
             {
                 HiDriveItem hdItem = new HiDriveItem(this);
-                hdItem.LoadFromMetaData(item);
+                hdItem.LoadFromMetaData(metaData);
 
                 this.Add(hdItem);
             }

@@ -58,18 +58,18 @@ namespace QuariBex.HiDrive
         {
             get
             {
-                var item = this.Parent;
+                var parent = this.Parent;
 
                 // As in the collection base, the parents are walked until the HiDrive is found,
                 // and each one must implement IHiDriveComponent.
-                while (item != null)
+                while (parent != null)
                 {
-                    if (item is HiDrive)
+                    if (parent is HiDrive)
                     {
-                        return (HiDrive)item;
+                        return (HiDrive)parent;
                     }
 
-                    item = ((IHiDriveComponent)item).Parent;
+                    parent = ((IHiDriveComponent)parent).Parent;
                 }
 
                 // Returns null when no HiDrive is above this resource, for example before a parent
