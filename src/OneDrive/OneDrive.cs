@@ -49,52 +49,52 @@ namespace QuariBex.OneDrive
         {
             // Only these two scopes are requested; OpenInit checks them by making a real request
             // after the first sign-in.
-            ScopeCollection Scopes = new ScopeCollection();
-            Scopes.Add("wl.offline_access");
-            Scopes.Add("wl.skydrive_update");
+            ScopeCollection scopes = new ScopeCollection();
+            scopes.Add("wl.offline_access");
+            scopes.Add("wl.skydrive_update");
 
-            OAuthInitParamCollection Params = new OAuthInitParamCollection();
+            OAuthInitParamCollection initParams = new OAuthInitParamCollection();
             // Parameters for the authorization step; each one is rendered into both the query
             // string and the content.
-            Params.Add("client_id", new OAuthInitParam("", "{CLIENTID}",
+            initParams.Add("client_id", new OAuthInitParam("", "{CLIENTID}",
                 OAuthRequestSteps.Authentication,
                 OAuthRenderLocation.QueryString | OAuthRenderLocation.Content,
                 UrlEncodingType.Auto));
-            Params.Add("response_type", new OAuthInitParam("", "code", 
+            initParams.Add("response_type", new OAuthInitParam("", "code", 
                 OAuthRequestSteps.Authentication,
                 OAuthRenderLocation.QueryString | OAuthRenderLocation.Content,
                 UrlEncodingType.Auto));
-            Params.Add("redirect_uri", new OAuthInitParam("", "{CALLBACKURL}", OAuthRequestSteps.Authentication,
+            initParams.Add("redirect_uri", new OAuthInitParam("", "{CALLBACKURL}", OAuthRequestSteps.Authentication,
                 OAuthRenderLocation.QueryString | OAuthRenderLocation.Content,
                 UrlEncodingType.Auto));
-            Params.Add("display", new OAuthInitParam("", "touch", OAuthRequestSteps.Authentication,
+            initParams.Add("display", new OAuthInitParam("", "touch", OAuthRequestSteps.Authentication,
                 OAuthRenderLocation.QueryString | OAuthRenderLocation.Content,
                 UrlEncodingType.Auto));
-            Params.Add("redirect_uri", new OAuthInitParam("", "{CALLBACKURL}", OAuthRequestSteps.Authentication,
+            initParams.Add("redirect_uri", new OAuthInitParam("", "{CALLBACKURL}", OAuthRequestSteps.Authentication,
                 OAuthRenderLocation.QueryString | OAuthRenderLocation.Content,
                 UrlEncodingType.Auto)); //Required twice: it's not a mistake
-            Params.Add("scope", new OAuthInitParam("", "{SCOPETEXT}", OAuthRequestSteps.Authentication,
+            initParams.Add("scope", new OAuthInitParam("", "{SCOPETEXT}", OAuthRequestSteps.Authentication,
                 OAuthRenderLocation.QueryString | OAuthRenderLocation.Content,
                 UrlEncodingType.Auto));
-            Params.Add("state", new OAuthInitParam("", "STATE", OAuthRequestSteps.Authentication,
+            initParams.Add("state", new OAuthInitParam("", "STATE", OAuthRequestSteps.Authentication,
                 OAuthRenderLocation.QueryString | OAuthRenderLocation.Content, 
                 UrlEncodingType.Auto));
 
             // Parameters for the token step; InternalBeforeGetOAuth posts that step's query text
             // itself instead of letting the authenticator send it.
-            Params.Add("client_id", new OAuthInitParam("", "{CLIENTID}", OAuthRequestSteps.GetAuthTokens,
+            initParams.Add("client_id", new OAuthInitParam("", "{CLIENTID}", OAuthRequestSteps.GetAuthTokens,
                 OAuthRenderLocation.QueryString | OAuthRenderLocation.Content, 
                 UrlEncodingType.Auto));
-            Params.Add("client_secret", new OAuthInitParam("", "{CLIENTSECRET}", OAuthRequestSteps.GetAuthTokens,
+            initParams.Add("client_secret", new OAuthInitParam("", "{CLIENTSECRET}", OAuthRequestSteps.GetAuthTokens,
                 OAuthRenderLocation.QueryString | OAuthRenderLocation.Content,
                 UrlEncodingType.Auto));
-            Params.Add("code", new OAuthInitParam("", "{VALUE:code}", OAuthRequestSteps.GetAuthTokens,
+            initParams.Add("code", new OAuthInitParam("", "{VALUE:code}", OAuthRequestSteps.GetAuthTokens,
                 OAuthRenderLocation.QueryString | OAuthRenderLocation.Content,
                 UrlEncodingType.Auto));
-            Params.Add("redirect_uri", new OAuthInitParam("", "{CALLBACKURL}", OAuthRequestSteps.GetAuthTokens,
+            initParams.Add("redirect_uri", new OAuthInitParam("", "{CALLBACKURL}", OAuthRequestSteps.GetAuthTokens,
                 OAuthRenderLocation.QueryString | OAuthRenderLocation.Content,
                 UrlEncodingType.Auto));
-            Params.Add("grant_type", new OAuthInitParam("", "authorization_code", OAuthRequestSteps.GetAuthTokens,
+            initParams.Add("grant_type", new OAuthInitParam("", "authorization_code", OAuthRequestSteps.GetAuthTokens,
                 OAuthRenderLocation.QueryString | OAuthRenderLocation.Content, 
                 UrlEncodingType.Auto));
             // Starts with an empty value because no access token exists yet; it is filled once
@@ -102,9 +102,9 @@ namespace QuariBex.OneDrive
             HeaderParam = new OAuthInitParam("", "", OAuthRequestSteps.AuthenticationHeaderRequest,
                 OAuthRenderLocation.Header,
                 UrlEncodingType.Auto);
-            Params.Add("Authorization", HeaderParam);
+            initParams.Add("Authorization", HeaderParam);
 
-            _authenticator = new OAuthAuthenticator(this, OAuthVersion.V2, Params, Scopes);
+            _authenticator = new OAuthAuthenticator(this, OAuthVersion.V2, initParams, scopes);
             Authenticator.CallbackUrl = "https://login.live.com/oauth20_desktop.srf";
             Authenticator.AccessTokenUrl = "https://login.live.com/oauth20_token.srf";
             Authenticator.AuthorizationUrl = "https://login.live.com/oauth20_authorize.srf";
@@ -160,10 +160,10 @@ namespace QuariBex.OneDrive
         {
             // GetFileList has already followed every page, so the collection holds all children,
             // each item parented to the new collection.
-            MetaDataCollection metaData = GetFileList(strPathID);
+            MetaDataCollection metaDataCollection = GetFileList(strPathID);
 
             OneDriveItemCollection collection = new OneDriveItemCollection();
-            collection.LoadFromMetaData(metaData);
+            collection.LoadFromMetaData(metaDataCollection);
             return collection;
         }
 
@@ -177,8 +177,8 @@ namespace QuariBex.OneDrive
 
             // The result is loaded into a new, unparented item; itemToCopy is not changed.
             MetaData metaData = CopyFile(itemToCopy.MetaData.ID, strTarget);
-            OneDriveItem toCopyCloudItem = new OneDriveItem(null);
-            toCopyCloudItem.LoadFromMetaData(metaData);
+            OneDriveItem copiedItem = new OneDriveItem(null);
+            copiedItem.LoadFromMetaData(metaData);
         }
 
         public override void Move(OneDriveItem itemToMove, string strTarget)
@@ -414,7 +414,7 @@ namespace QuariBex.OneDrive
             {
                 int nChunkSize = 1024 * 1024;
                 int nChunkRead = 0;
-                byte[] arr_Buffer = new byte[nChunkSize];
+                byte[] buffer = new byte[nChunkSize];
                 long lStart = 0;
                 long lEnd = 0;
 
@@ -428,24 +428,24 @@ namespace QuariBex.OneDrive
                     this);
 
                 // Chunks are sent to the session URL without the bearer header.
-                HttpRequestInfo h = new HttpRequestInfo();
-                h.DontSendAuthorization = true;
+                HttpRequestInfo chunkRequestInfo = new HttpRequestInfo();
+                chunkRequestInfo.DontSendAuthorization = true;
 
                 // Each pass reads up to 1048576 bytes from the stream's current position and sends
                 // them as one chunk.
-                while ((nChunkRead = stream.Read(arr_Buffer, 0, arr_Buffer.Length)) > 0)
+                while ((nChunkRead = stream.Read(buffer, 0, buffer.Length)) > 0)
                 {
                     MemoryStream chunk = new MemoryStream(nChunkRead);
-                    chunk.Write(arr_Buffer, 0, nChunkRead);
+                    chunk.Write(buffer, 0, nChunkRead);
 
                     // For a 2621440-byte file the headers are "bytes 0-1048575/2621440", then
                     // "1048576-2097151", then "2097152-2621439".
                     lEnd = lStart + nChunkRead - 1;
 
-                    h.Headers["Content-Range"] = "bytes " + lStart.ToString() + "-" + lEnd.ToString() + "/" +
+                    chunkRequestInfo.Headers["Content-Range"] = "bytes " + lStart.ToString() + "-" + lEnd.ToString() + "/" +
                         stream.Length.ToString();
 
-                    CloudResponse result = Put(uploadSession.UploadUrl, chunk, responseStream, h);
+                    CloudResponse result = Put(uploadSession.UploadUrl, chunk, responseStream, chunkRequestInfo);
                     // OK or Created ends the upload, and that response holds the item metadata;
                     // Accepted means the service wants more bytes.
                     if (HttpStatusCode.OK == result.StatusCode || HttpStatusCode.Created == result.StatusCode)
@@ -626,13 +626,13 @@ namespace QuariBex.OneDrive
 
             // The token request goes out without an Authorization header and as form data, and the
             // four returned values are stored on the authenticator that raised the event.
-            OAuthToken Token = JsonComponentUtil.LoadFromJson<OAuthToken>(Post(Authenticator.AccessTokenUrl,
+            OAuthToken token = JsonComponentUtil.LoadFromJson<OAuthToken>(Post(Authenticator.AccessTokenUrl,
                 strRequest, new HttpRequestInfo() { DontSendAuthorization = true, ContentType = "application/x-www-form-urlencoded" }), this);
 
-            ((OAuthAuthenticator)sender).Values["refresh_token"] = Token.RefreshToken;
-            ((OAuthAuthenticator)sender).Values["access_token"] = Token.AccessToken;
-            ((OAuthAuthenticator)sender).Values["expires_in"] = Token.ExpiresIn;
-            ((OAuthAuthenticator)sender).Values["authentication_token"] = Token.AuthenticationToken;
+            ((OAuthAuthenticator)sender).Values["refresh_token"] = token.RefreshToken;
+            ((OAuthAuthenticator)sender).Values["access_token"] = token.AccessToken;
+            ((OAuthAuthenticator)sender).Values["expires_in"] = token.ExpiresIn;
+            ((OAuthAuthenticator)sender).Values["authentication_token"] = token.AuthenticationToken;
 
             // Marks the token step as done here.
             fHandled = true;
@@ -644,27 +644,27 @@ namespace QuariBex.OneDrive
             {
                 // Builds a refresh_token grant from the stored client values, code, callback URL
                 // and refresh token.
-                RequestParameters p = new RequestParameters();
-                p["client_id"] = Authenticator.ClientID;
-                p["client_secret"] = Authenticator.ClientSecret;
-                p["code"] = Authenticator.GetValues("code");
-                p["redirect_uri"] = Authenticator.CallbackUrl;
-                p["refresh_token"] = Authenticator.GetValues("refresh_token");
-                p["grant_type"] = "refresh_token";
+                RequestParameters requestParameters = new RequestParameters();
+                requestParameters["client_id"] = Authenticator.ClientID;
+                requestParameters["client_secret"] = Authenticator.ClientSecret;
+                requestParameters["code"] = Authenticator.GetValues("code");
+                requestParameters["redirect_uri"] = Authenticator.CallbackUrl;
+                requestParameters["refresh_token"] = Authenticator.GetValues("refresh_token");
+                requestParameters["grant_type"] = "refresh_token";
 
                 // The header stays empty while the refresh runs, and it is set only after a new
                 // token arrives.
                 HeaderParam.Value = null;
 
-                OAuthToken Token = JsonComponentUtil.LoadFromJson<OAuthToken>(Post(Authenticator.AccessTokenUrl,
-                    p.Text, new HttpRequestInfo() { DontSendAuthorization = true, ContentType = "application/x-www-form-urlencoded" }), this);
-                Authenticator.Values["refresh_token"] = Token.RefreshToken;
-                Authenticator.Values["access_token"] = Token.AccessToken;
-                Authenticator.Values["expires_in"] = Token.ExpiresIn;
-                Authenticator.Values["authentication_token"] = Token.AuthenticationToken;
+                OAuthToken token = JsonComponentUtil.LoadFromJson<OAuthToken>(Post(Authenticator.AccessTokenUrl,
+                    requestParameters.Text, new HttpRequestInfo() { DontSendAuthorization = true, ContentType = "application/x-www-form-urlencoded" }), this);
+                Authenticator.Values["refresh_token"] = token.RefreshToken;
+                Authenticator.Values["access_token"] = token.AccessToken;
+                Authenticator.Values["expires_in"] = token.ExpiresIn;
+                Authenticator.Values["authentication_token"] = token.AuthenticationToken;
 
                 // Later requests use the new access token straight away.
-                HeaderParam.Value = "Bearer " + Token.AccessToken;
+                HeaderParam.Value = "Bearer " + token.AccessToken;
 
                 return true;
             }

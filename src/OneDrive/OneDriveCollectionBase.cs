@@ -25,15 +25,15 @@ namespace QuariBex.OneDrive
         {
             get
             {
-                object Parent = this.Parent;
+                object parent = this.Parent;
                 // Each ancestor before the OneDrive instance must implement IOneDriveComponent, or
                 // the cast throws; a chain that ends in null returns null.
-                while (Parent != null)
+                while (parent != null)
                 {
-                    if (Parent is OneDrive)
-                        return (OneDrive)Parent;
+                    if (parent is OneDrive)
+                        return (OneDrive)parent;
 
-                    Parent = ((IOneDriveComponent)Parent).Parent;
+                    parent = ((IOneDriveComponent)parent).Parent;
                 }
 
                 return null;

@@ -21,7 +21,7 @@ namespace QuariBex.OneDrive
 
         #endregion
 
-        #region CONSTRUCTOR(W)
+        #region CONSTRUCTOR(S)
 
         public OneDriveItem(object parent) : base(parent)
         {

@@ -27,15 +27,15 @@ namespace QuariBex.OneDrive
         {
             get
             {
-                object Parent = this.Parent;
+                object parent = this.Parent;
                 // Stops at the first OneDrive ancestor; every ancestor met before it must
                 // implement IOneDriveComponent or the cast throws.
-                while (Parent != null)
+                while (parent != null)
                 {
-                    if (Parent is OneDrive)
-                        return (OneDrive)Parent;
+                    if (parent is OneDrive)
+                        return (OneDrive)parent;
 
-                    Parent = ((IOneDriveComponent)Parent).Parent;
+                    parent = ((IOneDriveComponent)parent).Parent;
                 }
 
                 return null;

@@ -33,7 +33,7 @@ namespace QuariBex.OneDrive
 
         #region PROPERTY(IES)
 
-        public new OneDriveItemCollection Items
+        public OneDriveItemCollection Items
         {
             get
             {

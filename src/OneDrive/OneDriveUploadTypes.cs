@@ -14,15 +14,15 @@ namespace QuariBex.OneDrive
     public class UploadItem : OneDriveResource
     {
         [DataMember(Name="item")]
-        public UploadItemName item { get; set; }
+        public UploadItemName Item { get; set; }
 
         public UploadItem(string strName)
         {
-            item = new UploadItemName();
-            item.Name = strName;
+            Item = new UploadItemName();
+            Item.Name = strName;
             // With "replace", the session overwrites an existing file of the same name instead of
             // failing or renaming.
-            item.ConflictBehavior = "replace";
+            Item.ConflictBehavior = "replace";
         }
     }
 
