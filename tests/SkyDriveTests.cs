@@ -101,9 +101,9 @@ namespace QuariBex.Tests
         public void AccountInfoReadsEmailsAndAddressesAndPermissionsAreSingleFlags()
         {
             var user = _drive.GetAccountInfo();
-            Assert.Equal("stub@example.com", user.Emails.Latitude);
+            Assert.Equal("stub@example.com", user.Emails.Preferred);
             Assert.Equal("stub@example.com", user.Emails.Account);
-            Assert.Equal("Springfield", user.Addresses.Personal.Citu);
+            Assert.Equal("Springfield", user.Addresses.Personal.City);
             var granted = JsonComponentUtil.LoadFromJson<SkyDrive.PermissionObject>("{\"wl.skydrive_update\":1}").Permission;
             Assert.Equal(SkyDrive.Permission.OneDriveUpdate, granted);
             Assert.False(granted.HasFlag(SkyDrive.Permission.OneDrive));

@@ -17,7 +17,7 @@ namespace QuariBex.SkyDrive
         public string Street2 { get; set; }
 
         [DataMember(Name = "city")]
-        public string Citu { get; set; }
+        public string City { get; set; }
 
         [DataMember(Name = "state")]
         public string State { get; set; }

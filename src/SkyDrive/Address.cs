@@ -29,7 +29,7 @@ namespace QuariBex.SkyDrive
         [DataMember(Name = "street_2")]
         public String Street2 { get; set; }
         [DataMember(Name = "city")]
-        public String Citu { get; set; }
+        public String City { get; set; }
         [DataMember(Name = "state")]
         public String State { get; set; }
         [DataMember(Name = "postal_code")]

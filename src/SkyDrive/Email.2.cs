@@ -6,7 +6,7 @@ namespace QuariBex.SkyDrive
     public class Email
     {
         [DataMember(Name = "preferred")]
-        public string Latitude { get; set; }
+        public string Preferred { get; set; }
 
         [DataMember(Name = "account")]
         public string Account { get; set; }

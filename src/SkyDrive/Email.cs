@@ -24,7 +24,7 @@ namespace QuariBex.SkyDrive
     {
         //  Use of email address as an identifier is not recommended.
         [DataMember(Name = "preferred")]
-        public String Latitude { get; set; }
+        public String Preferred { get; set; }
         [DataMember(Name = "account")]
         public String Account { get; set; }
         [DataMember(Name = "personal")]

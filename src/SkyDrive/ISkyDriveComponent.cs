@@ -4,9 +4,6 @@ namespace QuariBex.SkyDrive
 {
     public interface ISkyDriveComponent : IParent
     {
-        /// <summary>
-        /// Named OneDrive, though its type is SkyDrive.
-        /// </summary>
-        SkyDrive OneDrive { get; }
+        SkyDrive SkyDrive { get; }
     }
 }

@@ -68,7 +68,7 @@ namespace QuariBex.SkyDrive
         /// The camera model used to take the photo.
         /// </summary>
         [DataMember(Name = "camera_model")]
-        public string CameaModel { get; set; }
+        public string CameraModel { get; set; }
 
         /// <summary>
         /// The focal ratio used to take the photo.
@@ -92,6 +92,6 @@ namespace QuariBex.SkyDrive
         /// The exposure-time denominator used to take the photo, if any.
         /// </summary>
         [DataMember(Name = "exposure_denominator")]
-        public double? ExposureDonominator { get; set; }
+        public double? ExposureDenominator { get; set; }
     }
 }

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-#if NETFX_45
-#endif
 using System.Xml.Serialization;
 using System.IO;
 using System.ComponentModel;
@@ -273,28 +271,28 @@ namespace QuariBex.SkyDrive
             #region Build the additional parameters
             if (filter != null)
             {
-                StringList fl = new StringList();
+                StringList filterList = new StringList();
                 if ((filter & SkyDriveItemType.Albums) != 0)
                 {
-                    fl.Add("albums");
+                    filterList.Add("albums");
                 }
                 if ((filter & SkyDriveItemType.Audio) != 0)
                 {
-                    fl.Add("audio");
+                    filterList.Add("audio");
                 }
                 if ((filter & SkyDriveItemType.Folders) != 0)
                 {
-                    fl.Add("folders");
+                    filterList.Add("folders");
                 }
                 if ((filter & SkyDriveItemType.Photos) != 0)
                 {
-                    fl.Add("photos");
+                    filterList.Add("photos");
                 }
                 if ((filter & SkyDriveItemType.Videos) != 0)
                 {
-                    fl.Add("videos");
+                    filterList.Add("videos");
                 }
-                rp["filter"] = fl.CommaText;
+                rp["filter"] = filterList.CommaText;
             }
             #endregion
             return GetDataObject<MetaDataCollection>(ApiBase + "/" + strFolderID + "/files?" + rp.Text);
@@ -419,7 +417,7 @@ namespace QuariBex.SkyDrive
         #endregion
         //=====================================================
         #region Updating functions
-        public MetaData UpdateItem(string strResoucePath, string strName, string strDescription)
+        public MetaData UpdateItem(string strResourcePath, string strName, string strDescription)
         {
             RequiredActiveState();
             ResourceProperty newProperty = new ResourceProperty();
@@ -428,29 +426,29 @@ namespace QuariBex.SkyDrive
 
             HttpRequestInfo hriInfo = new HttpRequestInfo();
             hriInfo.ContentType = "application/json";
-            return JsonComponentUtil.LoadFromJson<MetaData>(Put(ApiBase + "/" + strResoucePath, JsonComponentUtil.GetJsonFrom(newProperty,true), hriInfo), this);
+            return JsonComponentUtil.LoadFromJson<MetaData>(Put(ApiBase + "/" + strResourcePath, JsonComponentUtil.GetJsonFrom(newProperty,true), hriInfo), this);
         }
         #endregion
         //=====================================================
-        #region Move & move functions
+        #region Copy & move functions
         public MetaData CopyFile(string strSource, string strTargetFolder)
         {
             RequiredActiveState();
-            RequestMoveOrCopy rCopyRequest = new RequestMoveOrCopy();
-            rCopyRequest.Destination = strTargetFolder;
-            return JsonComponentUtil.LoadFromJson<MetaData>(Copy(CloudBase.MergerPath(ApiBase, strSource), JsonComponentUtil.GetJsonFrom(rCopyRequest,true), new HttpRequestInfo{ContentType = "application/json"}), this);
+            RequestMoveOrCopy moveOrCopyRequest = new RequestMoveOrCopy();
+            moveOrCopyRequest.Destination = strTargetFolder;
+            return JsonComponentUtil.LoadFromJson<MetaData>(Copy(CloudBase.MergerPath(ApiBase, strSource), JsonComponentUtil.GetJsonFrom(moveOrCopyRequest,true), new HttpRequestInfo{ContentType = "application/json"}), this);
         }
 
         public MetaData MoveFile(string strSource, string strTargetFolder)
         {
             RequiredActiveState();
-            RequestMoveOrCopy rCopyRequest = new RequestMoveOrCopy();
-            rCopyRequest.Destination = strTargetFolder;
-            return JsonComponentUtil.LoadFromJson<MetaData>(Move(CloudBase.MergerPath(ApiBase, strSource), JsonComponentUtil.GetJsonFrom(rCopyRequest,true), new HttpRequestInfo{ContentType = "application/json"}), this);
+            RequestMoveOrCopy moveOrCopyRequest = new RequestMoveOrCopy();
+            moveOrCopyRequest.Destination = strTargetFolder;
+            return JsonComponentUtil.LoadFromJson<MetaData>(Move(CloudBase.MergerPath(ApiBase, strSource), JsonComponentUtil.GetJsonFrom(moveOrCopyRequest,true), new HttpRequestInfo{ContentType = "application/json"}), this);
         }
         #endregion
         #endregion
-        #region Internal functionts
+        #region Internal functions
         protected void UploadSimple(SkyDriveItem itemToUpload)
         {
             RequiredActiveState();
@@ -466,7 +464,7 @@ namespace QuariBex.SkyDrive
             long rangeBegin = 0;
             long rangeEnd = 0;
             string rootPath = "me/skydrive";
-            string creatingUrl = "https://api.onedrive.com/v1.0/drive/root:" + CloudBase.UrlEncode3986(itemToUpload.FullPath.Substring(rootPath.Length)) + ":/upload.createSession";
+            string creatingUrl = ApiBaseOneDrive + "/drive/root:" + CloudBase.UrlEncode3986(itemToUpload.FullPath.Substring(rootPath.Length)) + ":/upload.createSession";
             ResumableUploadRequestResult rcResult = JsonComponentUtil.LoadFromJson<ResumableUploadRequestResult>(this.Post(creatingUrl, ""), this);
             CloudStringStream sResult = new CloudStringStream();
             HttpRequestInfo requestInfo = new HttpRequestInfo(){DontSendAuthorization = true};
@@ -477,12 +475,12 @@ namespace QuariBex.SkyDrive
                 rangeEnd = rangeBegin + nReadSize - 1;
                 requestInfo.Headers["Content-Range"] = "bytes " + rangeBegin.ToString() + "-" + rangeEnd.ToString() + "/" + fileStream.Length;
                 CloudResponse response = this.Put(rcResult.UploadUrl, uploadStream, sResult, requestInfo);
-                if (System.Net.HttpStatusCode.OK == response.StatusCode ||
-                    System.Net.HttpStatusCode.Created == response.StatusCode)
+                if (HttpStatusCode.OK == response.StatusCode ||
+                    HttpStatusCode.Created == response.StatusCode)
                 {
                     break;
                 }
-                else if (System.Net.HttpStatusCode.Accepted == response.StatusCode)
+                else if (HttpStatusCode.Accepted == response.StatusCode)
                 {
                     rangeBegin = Convert.ToInt64(JsonComponentUtil.LoadFromJson<ResumableUploadChunkResult>(sResult.StringData, this).
                         NextExpectedRanges[0].Split('-')[0].Trim());
@@ -498,7 +496,7 @@ namespace QuariBex.SkyDrive
                 }
             }
             ItemMetaData resultMetaData = JsonComponentUtil.LoadFromJson<ItemMetaData>(sResult.StringData, this);
-            return GetFileProperties("file" + "." + resultMetaData.ParentReference.DriveId + "." + resultMetaData.Id);
+            return GetFileProperties("file." + resultMetaData.ParentReference.DriveId + "." + resultMetaData.Id);
         }
         protected override bool OpenInit()
         {
@@ -600,7 +598,7 @@ namespace QuariBex.SkyDrive
             }
         }
 
-        SkyDrive ISkyDriveComponent.OneDrive
+        SkyDrive ISkyDriveComponent.SkyDrive
         {
             get
             {

@@ -10,7 +10,6 @@ namespace QuariBex.SkyDrive
 
 		public SkyDriveItem(object parent) : base(parent)
 		{
-			return;
 		}
 
 		public override string Folder
@@ -39,9 +38,9 @@ namespace QuariBex.SkyDrive
 				// folder's URL uses its Root string, and a nested item's URL uses the parent
 				// item's MetaData.ID.
 				if (((SkyDriveItemCollection)Parent).Parent is SkyDriveRootFolder)
-					return "https://apis.live.net/v5.0/" + ((SkyDriveRootFolder)((SkyDriveItemCollection)Parent).Parent).Root;
+					return SkyDrive.ApiBase + "/" + ((SkyDriveRootFolder)((SkyDriveItemCollection)Parent).Parent).Root;
 
-				return "https://apis.live.net/v5.0/" + ((SkyDriveItem)((SkyDriveItemCollection)Parent).Parent).MetaData.ID;
+				return SkyDrive.ApiBase + "/" + ((SkyDriveItem)((SkyDriveItemCollection)Parent).Parent).MetaData.ID;
 			}
 		}
 

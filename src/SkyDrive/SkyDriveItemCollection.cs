@@ -24,9 +24,9 @@ namespace QuariBex.SkyDrive
 
 			foreach (var metaData in metaDataCollection)
 			{
-				var sd = new SkyDriveItem(this);
-				sd.LoadFromMetaData(metaData);
-				Add(sd);
+				var item = new SkyDriveItem(this);
+				item.LoadFromMetaData(metaData);
+				Add(item);
 			}
 
 			// Marks the collection as loaded so the root folder does not fetch it again from the

@@ -19,7 +19,7 @@ namespace QuariBex.SkyDrive
 		}
 		#endregion
 
-		SkyDrive ISkyDriveComponent.OneDrive
+		SkyDrive ISkyDriveComponent.SkyDrive
 		{
 			get
 			{

@@ -15,7 +15,7 @@ namespace QuariBex.SkyDrive
 			InternalItems = _items;
 		}
 
-		public new SkyDriveItemCollection Items
+		public SkyDriveItemCollection Items
 		{
 			get
 			{
