@@ -52,7 +52,7 @@ namespace QuariBex.WebDav
         {
             get { return _server; }
             set { 
-                _server = (CloudBase.RemoveLastSlash(value)); 
+                _server = CloudBase.RemoveLastSlash(value); 
             }
         }
         /// <summary>
@@ -371,7 +371,7 @@ namespace QuariBex.WebDav
         /// <param name="strPath">The path indicating where the file is being uploaded to.</param>
         /// <param name="strFileName">The name of the file being uploaded.</param>
         /// <param name="stream">The stream containing the data to upload.</param>
-        public void UploadFile(String strPath, String strFileName, System.IO.Stream stream)
+        public void UploadFile(String strPath, String strFileName, Stream stream)
         {
             if (String.IsNullOrEmpty(strPath))
             {
@@ -410,7 +410,7 @@ namespace QuariBex.WebDav
         /// </summary>
         /// <param name="strPath">The path to the file being downloaded.</param>
         /// <param name="stream">The stream to download the file data to.</param>
-        public void DownloadFile(String strPath, System.IO.Stream stream)
+        public void DownloadFile(String strPath, Stream stream)
         {
             if (String.IsNullOrEmpty(strPath))
             {
@@ -584,7 +584,7 @@ namespace QuariBex.WebDav
         /// ]]>
         /// </code>
         /// </example>
-        public virtual String PropFind(String strUrl, String strRequest, int nDepth, QuariBex.Base.HttpRequestInfo httpRequestInfo = null)
+        public virtual String PropFind(String strUrl, String strRequest, int nDepth, HttpRequestInfo httpRequestInfo = null)
         {
             //  Create Request/Response streams
             CloudStringStream requestStream = new CloudStringStream();
@@ -601,7 +601,7 @@ namespace QuariBex.WebDav
 
             return responseStream.StringData;
         }
-        public virtual CloudResponse PropFind(String strUrl, Stream requestStream, Stream responseStream, int nDepth, QuariBex.Base.HttpRequestInfo httpRequestInfo = null)
+        public virtual CloudResponse PropFind(String strUrl, Stream requestStream, Stream responseStream, int nDepth, HttpRequestInfo httpRequestInfo = null)
         {
             // CheckCanExecute is consulted for PROPFIND before the request headers are prepared.
             CheckCanExecute(HttpRequestMethods.PropFind, true);
@@ -651,7 +651,7 @@ namespace QuariBex.WebDav
         /// ]]>
         /// </code>
         /// </example>
-        public virtual String PropPatch(String strUrl, String strRequest, QuariBex.Base.HttpRequestInfo httpRequestInfo = null)
+        public virtual String PropPatch(String strUrl, String strRequest, HttpRequestInfo httpRequestInfo = null)
         {
             //  Create Request/Response streams
             CloudStringStream requestStream = new CloudStringStream();
@@ -667,7 +667,7 @@ namespace QuariBex.WebDav
 
             return responseStream.StringData;
         }
-        public virtual CloudResponse PropPatch(String strUrl, Stream requestStream, Stream responseStream, QuariBex.Base.HttpRequestInfo httpRequestInfo = null)
+        public virtual CloudResponse PropPatch(String strUrl, Stream requestStream, Stream responseStream, HttpRequestInfo httpRequestInfo = null)
         {
             CheckCanExecute(HttpRequestMethods.PropPatch, true);
 
@@ -724,7 +724,7 @@ namespace QuariBex.WebDav
         /// ]]>
         /// </code>
         /// </example>
-        public virtual String MkCol(String strUrl, String strRequest = "", QuariBex.Base.HttpRequestInfo httpRequestInfo = null)
+        public virtual String MkCol(String strUrl, String strRequest = "", HttpRequestInfo httpRequestInfo = null)
         {
             //  Create Request/Response streams
             CloudStringStream requestStream = new CloudStringStream();
@@ -741,7 +741,7 @@ namespace QuariBex.WebDav
             return responseStream.StringData;
         }
         public virtual CloudResponse MkCol(String strUrl, Stream requestStream,
-                                  Stream responseStream, QuariBex.Base.HttpRequestInfo httpRequestInfo = null)
+                                  Stream responseStream, HttpRequestInfo httpRequestInfo = null)
         {
             CheckCanExecute(HttpRequestMethods.MkCol, true);
 

@@ -47,7 +47,7 @@ namespace QuariBex.WebDav
                     // CloudBase is cast to WebDav, so the item must belong to a WebDav account.
                     // The listing comes back in a separate collection whose items are copied
                     // across; a failed listing leaves base.Items unset, to be fetched again.
-                    CloudStorageItemCollection<WebDavItem> list = ((QuariBex.WebDav.WebDav)CloudBase).GetList(FullPath);
+                    CloudStorageItemCollection<WebDavItem> list = ((WebDav)CloudBase).GetList(FullPath);
 
                     //  Get the list of file and folder items from the parent WebDAV account.
                     base.Items = new WebDavItemCollection();

@@ -44,7 +44,7 @@ namespace QuariBex.WebDav
                 if (!_items.LoadedFromServer)
                 {
                     //  Get the list of file and folder items from the WebDAV account.
-                    CloudStorageItemCollection<WebDavItem> list = ((QuariBex.WebDav.WebDav)CloudBase).GetList(Root);
+                    CloudStorageItemCollection<WebDavItem> list = ((WebDav)CloudBase).GetList(Root);
 
                     _items.LoadedFromServer = true;
                     _items.AddRange(list);

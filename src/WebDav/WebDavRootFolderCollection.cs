@@ -26,11 +26,11 @@ namespace QuariBex.WebDav
         {
             // Creates the root folder, passes it to the inherited Add overload and returns the
             // same instance so the caller can use it directly.
-            WebDavRootFolder rootItem = new WebDavRootFolder(strRoot);
+            WebDavRootFolder rootFolder = new WebDavRootFolder(strRoot);
 
-            Add(rootItem);
+            Add(rootFolder);
 
-            return rootItem;
+            return rootFolder;
         }
     }
 }
