@@ -752,7 +752,7 @@ namespace QuariBex.Base
             return strUrl;
         }
 
-        static public string ExpandProtcolAndDomain(string strUrl)
+        static public string ExpandProtocolAndDomain(string strUrl)
         {
             int nSlashCount = 0;
             int nPosition = 0;
@@ -795,7 +795,7 @@ namespace QuariBex.Base
             }
             if (strUrl2[0] == '/')
             {
-                return ExpandProtcolAndDomain(strUrl1) + strUrl2;
+                return ExpandProtocolAndDomain(strUrl1) + strUrl2;
             }
             else
             {

@@ -96,7 +96,7 @@ namespace QuariBex.Base
         #endregion
 
         /// <summary>
-        /// Get a list of DataMemmbers from a type given the depth foir recursive call evaluation
+        /// Get a list of DataMembers from a type given the depth for recursive call evaluation
         /// </summary>
         /// <param name="type">The <see cref="Type"/> to get the members list</param>
         /// <param name="nLevel">Maximum recursion level</param>

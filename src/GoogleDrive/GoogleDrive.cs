@@ -49,7 +49,7 @@ namespace QuariBex.GoogleDrive
 		/// <summary>
 		/// Constructor for the GoogleDriveStorage.
 		/// 
-		/// Automatically applies the GoogleDrive Authenticaction, which is defined in this library
+		/// Automatically applies the GoogleDrive Authentication, which is defined in this library
 		/// </summary>
 		public GoogleDrive()
 		{

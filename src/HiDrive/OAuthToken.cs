@@ -21,7 +21,7 @@ namespace QuariBex.HiDrive
         public string ExpiresIn { get; set; }
 
         /// <summary>
-        /// Gets or Sets the AccessToke.
+        /// Gets or Sets the AccessToken.
         /// </summary>
         [DataMember(Name = "access_token")]
         public string AccessToken { get; set; }
