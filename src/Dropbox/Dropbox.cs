@@ -740,7 +740,7 @@ namespace QuariBex.Dropbox
         {
             // The token request must not send an Authorization header, because no bearer token
             // exists yet.
-            var result = JsonComponentUtil.LoadFromJson<OAuthToken>(Post(strUrl,(string)null,new HttpRequestInfo(){ 
+            var result = JsonComponentUtil.LoadFromJson<OAuthToken>(Post(strUrl, null, new HttpRequestInfo(){ 
                 DontSendAuthorization = true
             }),this);
 
