@@ -50,7 +50,7 @@ namespace QuariBex.Base
         protected CloudBase()
         {
             InitializeComponent();
-            System.Net.ServicePointManager.SecurityProtocol |= System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
+            ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             
         }
 

@@ -102,7 +102,7 @@ namespace QuariBex.Base
         /// <summary>
         /// The mandatory container of child components
         /// </summary>
-        protected readonly System.ComponentModel.IContainer components = null;
+        protected readonly IContainer components = null;
 
         /// <summary>
         /// Routes IDisposable callers to the public virtual Dispose so that overrides run.

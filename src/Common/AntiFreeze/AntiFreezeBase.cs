@@ -14,7 +14,7 @@ namespace QuariBex.Common.AntiFreeze
 		/// <summary>
 		/// Adding to the container ties disposal to it.
 		/// </summary>
-		public AntiFreezeBase(System.ComponentModel.IContainer container)
+		public AntiFreezeBase(IContainer container)
 			: this()
 		{
 			container.Add(this);
