@@ -80,7 +80,7 @@ namespace QuariBex.Common
                         if (timeParts.Length >= 3 && -1 != timeParts[2].IndexOf(value: "."))
                         {
                             nSeconds = Convert.ToInt16(timeParts[2].Substring(startIndex: 0,
-                                                                                 length: timeParts[2].IndexOf(value: ".")));
+                                                                              length: timeParts[2].IndexOf(value: ".")));
                         }
                         else
                         {
